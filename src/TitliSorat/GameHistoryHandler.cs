@@ -1,0 +1,79 @@
+using UnityEngine;
+namespace TitliSorat
+{
+    /// <summary>
+    /// Singleton that holds the draw history strip.
+    /// </summary>
+    public class GameHistoryHandler : MonoBehaviour
+    {
+        public Transform m_HistoryBaseParent;
+        public static GameHistoryHandler Instance { get; private set; }
+
+        private void Awake()
+        {
+            if (Instance == null)
+            {
+                Instance = this;
+            }
+            else
+            {
+                // A duplicate destroys itself, but unlike the other singletons it does not return.
+                Destroy(gameObject);
+            }
+        }
+
+        public void ClearAllData()
+        {
+            foreach (Transform _items in m_HistoryBaseParent)
+                Destroy(_items.gameObject);
+        }
+
+        public void AddHistoryItem(int result)
+        {
+            var _s = Instantiate(UIManager.Instance.historyPrefab, m_HistoryBaseParent);
+            // Results 1 to 12 choose a sprite. Any other value still creates an item and leaves
+            // the prefab's sprite as it is.
+            switch (result)
+            {
+                case 1:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet1;
+                    break;
+                case 2:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet2;
+                    break;
+                case 3:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet3;
+                    break;
+                case 4:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet4;
+                    break;
+                case 5:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet5;
+                    break;
+                case 6:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet6;
+                    break;
+                case 7:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet7;
+                    break;
+                case 8:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet8;
+                    break;
+                case 9:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet9;
+                    break;
+                case 10:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet10;
+                    break;
+                case 11:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet11;
+                    break;
+                case 12:
+                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet12;
+                    break;
+                default:
+                    break;
+            }
+        }
+    }
+}
