@@ -8,7 +8,7 @@ using System.Text;
 
 public class LoginManager : MonoBehaviour
 {
-    string loginApiUrl = "https://api.service.example/api/app/login";
+    [SerializeField] string loginApiUrl;
 
     [Serializable]
     public class LoginRequest

@@ -274,6 +274,21 @@ public class MainMenuManager : MonoBehaviour
     }
 
     /// <summary>
+    /// A game button calls this with the game's name, which is also its scene's name: it is
+    /// stored as SelectedGame and the socket timer resubscribes for it before the scene loads.
+    /// </summary>
+    public void OpenGame(string gameName)
+    {
+        PlayerPrefs.SetString("SelectedGame", gameName);
+        PlayerPrefs.Save();
+        if (SocketTimer.Instance != null)
+        {
+            SocketTimer.Instance.EmitSocketTimerPayload();
+        }
+        SceneManager.LoadScene(gameName);
+    }
+
+    /// <summary>
     /// Destroys the socket manager, the dispatcher and DeviceCheck first, so these are gone even
     /// when the logout request below fails and the player stays on this screen.
     /// </summary>

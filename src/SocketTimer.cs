@@ -22,7 +22,7 @@ using Bingo;
 public class SocketTimer : MonoBehaviour
 {
     public static SocketTimer Instance { get; private set; }
-    private string m_SocketTimerUrl = "https://timer-server.example";
+    [SerializeField] private string m_SocketTimerUrl;
     private SocketIOUnity socket;
 
     // UI Text Mesh Pro component to display the timer
@@ -35,6 +35,8 @@ public class SocketTimer : MonoBehaviour
     public FunAB.ApiHandler apiHandlerFunAB;
     public TitliSorat.ApiHandler apiHandlerTitliSorat;
     public Bingo.ApiHandler apiHandlerBingo;
+    public JokerBonus.ApiHandler apiHandlerJokerBonus;
+    public GiantJackPot.ApiHandler apiHandlerGiantJackpot;
     private float receivedTimeFromServer;
     private float receivedAtTime;
     private bool isTimerActive;
@@ -224,21 +226,24 @@ public class SocketTimer : MonoBehaviour
                                 receivedTimeFromServer = totalSeconds;
                                 receivedAtTime = Time.realtimeSinceStartup;
                                 isTimerActive = true;
+                                StartLocalTimerCountdown(totalSeconds);
 
                                 switch (gameName)
                                 {
-                                    // The case labels do not match the names used elsewhere, such
-                                    // as "Fun Target" or "Triple Fun", so those games land in the
-                                    // default branch.
-                                    case "Fun Targett":
+                                    // The case labels are the game names stored as SelectedGame,
+                                    // such as "Fun Target" or "Triple Fun"; any other game lands in
+                                    // the default branch.
+                                    case "Fun Target":
                                         if (apiHandlerTarget != null) apiHandlerTarget.currentTime = totalSeconds;
                                         if (apiHandlerBingo != null) apiHandlerBingo.currentTime = totalSeconds;
                                         break;
-                                    case "Fun Roullett": if (apiHandlerRoulette != null) apiHandlerRoulette.currentTime = totalSeconds; break;
-                                    case "Triple Funt": if (apiHandlerTripleChance != null) apiHandlerTripleChance.currentTime = totalSeconds; break;
-                                    case "Fun ABt": if (apiHandlerFunAB != null) apiHandlerFunAB.currentTime = totalSeconds; break;
-                                    case "Titli Sorratt": if (apiHandlerTitliSorat != null) apiHandlerTitliSorat.currentTime = totalSeconds; break;
-                                    case "Bingot": if (apiHandlerBingo != null) apiHandlerBingo.currentTime = totalSeconds; break;
+                                    case "Fun Roullet": if (apiHandlerRoulette != null) apiHandlerRoulette.currentTime = totalSeconds; break;
+                                    case "Triple Fun": if (apiHandlerTripleChance != null) apiHandlerTripleChance.currentTime = totalSeconds; break;
+                                    case "Fun AB": if (apiHandlerFunAB != null) apiHandlerFunAB.currentTime = totalSeconds; break;
+                                    case "Titli Sorrat": if (apiHandlerTitliSorat != null) apiHandlerTitliSorat.currentTime = totalSeconds; break;
+                                    case "Bingo": if (apiHandlerBingo != null) apiHandlerBingo.currentTime = totalSeconds; break;
+                                    case "Joker Bonus": if (apiHandlerJokerBonus != null) apiHandlerJokerBonus.currentTime = totalSeconds; break;
+                                    case "Giant Jackpot": if (apiHandlerGiantJackpot != null) apiHandlerGiantJackpot.currentTime = totalSeconds; break;
                                     default: Debug.LogWarning("⚠ No matching ApiHandler found for game: " + gameName); break;
                                 }
                             }

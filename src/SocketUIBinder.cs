@@ -25,6 +25,8 @@ public class SocketUIBinder : MonoBehaviour
     public FunAB.ApiHandler apiHandlerFunAB;
     public TitliSorat.ApiHandler apiHandlerTitliSorat;
     public Bingo.ApiHandler apiHandlerBingo;
+    public JokerBonus.ApiHandler apiHandlerJokerBonus;
+    public GiantJackPot.ApiHandler apiHandlerGiantJackpot;
 
     void Start()
     {
@@ -39,6 +41,8 @@ public class SocketUIBinder : MonoBehaviour
             SocketTimer.Instance.apiHandlerFunAB = apiHandlerFunAB;
             SocketTimer.Instance.apiHandlerTitliSorat = apiHandlerTitliSorat;
             SocketTimer.Instance.apiHandlerBingo = apiHandlerBingo;
+            SocketTimer.Instance.apiHandlerJokerBonus = apiHandlerJokerBonus;
+            SocketTimer.Instance.apiHandlerGiantJackpot = apiHandlerGiantJackpot;
         }
     }
 }

@@ -71,7 +71,7 @@ public class UserLoginManager : MonoBehaviour
     public bool isUpdatingPassword = false;
 
     [Header("Keyboard Manager Reference")]
-    public keyboardManager keyboardManagerRef;   // Assign in Inspector
+    public KeyboardManager keyboardManagerRef;   // Assign in Inspector
 
     [Header("Contact Us")]
     public GameObject m_ContactUsPanel;

@@ -62,6 +62,7 @@ namespace Bingo
             get => _currentTime;
             set
             {
+                _currentTime = value;
             }
         }
         bool isPrevChecked;
@@ -109,7 +110,7 @@ namespace Bingo
         public void StartGame()
         {
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
-            gameId = GK.GameDataManager.GetGameId(selectedGame);
+            gameId = SELSAVIO.GameDataManager.GetGameId(selectedGame);
             Debug.Log("🎯 Game ID for Fun Roullet: " + gameId);
             PlayerData.Instance.SetPlayerBalance(false);
             GetLastDrawResult(); // get previous draw result and  booster value 

@@ -365,17 +365,14 @@ namespace Bingo
             if (finalNumber_Normal)
             {
                 finalNumber_Normal.SetActive(false);
-                // Both special objects go back to the first number's stored position, not
-                // originalSpecialPosition.
-                finalNumber_Normal.transform.localPosition =
-                    originalFinalPositions.Count > 0 ? originalFinalPositions[0] : Vector3.zero;
+                // Both special objects go back to originalSpecialPosition, kept for them.
+                finalNumber_Normal.transform.localPosition = originalSpecialPosition;
             }
 
             if (finalNumber_Joker)
             {
                 finalNumber_Joker.SetActive(false);
-                finalNumber_Joker.transform.localPosition =
-                    originalFinalPositions.Count > 0 ? originalFinalPositions[0] : Vector3.zero;
+                finalNumber_Joker.transform.localPosition = originalSpecialPosition;
             }
         }
         // ------------------------------------------------------------------

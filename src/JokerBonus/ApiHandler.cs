@@ -313,7 +313,7 @@ namespace JokerBonus
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
             // gameId must be resolved before the requests below, since each one reads it when
             // building its URL.
-            gameId = GK.GameDataManager.GetGameId(selectedGame);
+            gameId = SELSAVIO.GameDataManager.GetGameId(selectedGame);
 
             Debug.Log($"🎯 Game ID for Fun Target: {gameId}");
 
@@ -452,6 +452,13 @@ namespace JokerBonus
             {
                 Debug.Log("WIN-AMOUNT = " + response.winamount);
                 winAmount = response.winamount;
+
+                // A spin that RotateWheel started ends here, once the round's win amount is known.
+                if (!UIManager.Instance.isWinAnimCompleted)
+                {
+                    UIManager.Instance.isWinAnimCompleted = true;
+                    UIManager.Instance.SetTotalWinAmountValue();
+                }
 
                 // The previous-win check in UIManager runs only on the first successful win amount
                 // response.

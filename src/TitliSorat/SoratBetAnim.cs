@@ -137,12 +137,12 @@ namespace TitliSorat
             Win(targetIndex);
             UIManager.Instance.SetWinPreview(targetIndex);
 
-            if (targetIndex < 0 || targetIndex >= items.Length)
+            if (targetIndex < 1 || targetIndex > items.Length)
             {
                 yield break;
             }
 
-            CanvasGroup canvasGroup = items[targetIndex].GetComponent<CanvasGroup>();
+            CanvasGroup canvasGroup = items[targetIndex - 1].GetComponent<CanvasGroup>();
 
             if (canvasGroup != null)
             {
@@ -189,9 +189,9 @@ namespace TitliSorat
             }
 
             // Optionally reset visibility and disable that item
-            if (targetIndex >= 0 && targetIndex < items.Length)
+            if (targetIndex >= 1 && targetIndex <= items.Length)
             {
-                GameObject selectedItem = items[targetIndex];
+                GameObject selectedItem = items[targetIndex - 1];
                 CanvasGroup canvasGroup = selectedItem.GetComponent<CanvasGroup>();
 
                 if (canvasGroup != null)

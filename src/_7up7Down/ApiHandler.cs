@@ -1,5 +1,5 @@
 using DG.Tweening;
-using GK;
+using SELSAVIO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -165,6 +165,7 @@ namespace _7up7Down
         // --- SOCKET TIMER UPDATE FUNCTION ---
         public void ProcessSocketTimer(float currentTime)
         {
+            this.currentTime = currentTime;
             CountdownTimer(currentTime);
         }
 
@@ -294,7 +295,7 @@ namespace _7up7Down
         }
         /// <summary>
         /// Restarts from startTime, discarding any previous local countdown. It is fed from the
-        /// public currentTime field, not from the value passed to ProcessSocketTimer.
+        /// public currentTime field, which ProcessSocketTimer keeps in step with each tick.
         /// </summary>
         private void StartLocalTimer(float startTime)
         {

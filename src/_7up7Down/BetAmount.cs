@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using Firebase.Database;
 
 namespace _7up7Down
 {
@@ -11,7 +10,7 @@ namespace _7up7Down
     /// One bet button. It tracks this button's staked total, which is capped at 5000, and places
     /// repeated bets while held.
     /// </summary>
-    public class BetAmount : MonoBehaviour
+    public class BetAmount : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         public float betAmount;  // Current bet amount
         public Button BetButton;  // Reference to the button

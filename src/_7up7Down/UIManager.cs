@@ -776,6 +776,11 @@ namespace _7up7Down
             Invoke("ResetMessage", 2f);
         }
 
+        private void ResetMessage()
+        {
+            m_BottomMessageBox.text = "Please Bet to Start Game. Minimum Bet = 1 and Maximum Bet = 1000";
+        }
+
         public bool isBetButtonClickedOnce;
         public void DisplayBetPlacingButtons()
         {

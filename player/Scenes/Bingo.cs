@@ -1,0 +1,9 @@
+// Scene builder: Bingo.
+using UnityEngine;
+
+static partial class Program
+{
+    static void BingoScene()
+    {
+    }
+}

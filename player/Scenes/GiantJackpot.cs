@@ -1,0 +1,9 @@
+// Scene builder: Giant Jackpot.
+using UnityEngine;
+
+static partial class Program
+{
+    static void GiantJackpotScene()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// Scene builder: Joker Bonus.
+using UnityEngine;
+
+static partial class Program
+{
+    static void JokerBonusScene()
+    {
+    }
+}

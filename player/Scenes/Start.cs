@@ -1,0 +1,52 @@
+// Scene builders: Splash, Login and MainMenu.
+using PimDeWitte.UnityMainThreadDispatcher;
+using UnityEngine;
+
+static partial class Program
+{
+    static readonly string[] s_Games = { "Titli Sorrat", "Bingo", "7 Up 7 Down", "Joker Bonus", "Giant Jackpot" };
+
+    static void Splash()
+    {
+        Add<SplashScreen>("SplashScreen").loginScreenName = "Login";
+        Add<ForceFullscreenResolution>("ForceFullscreenResolution");
+    }
+
+    static void Login()
+    {
+        UserLoginManager login = Add<UserLoginManager>("UserLoginManager");
+        login.isExeBuild = true;
+        login.isExe = true;
+        login.loginScreenName = "MainMenu";
+        login.messageBox = Add<CanvasGroup>("messageBox", login.transform).gameObject;
+
+        LoginManager browser = Add<LoginManager>("LoginManager");
+        Set(browser, "loginApiUrl", Resources.Load<ApiConfig>("ApiConfig").baseUrl + "/login");
+        Button("BrowserLogin", null, browser.Login);
+        Add<LocationManager>("LocationManager");
+
+        Add<NetworkConnectivity>("NetworkConnectivity");
+        SocketTimer timer = Add<SocketTimer>("SocketTimer");
+        Set(timer, "m_SocketTimerUrl", ServerRoot);
+        PlayerHost.LeaveUnset(timer, "apiHandlerTarget", "apiHandlerRoulette", "apiHandlerTripleChance", "apiHandlerFunAB",
+            "apiHandlerTitliSorat", "apiHandlerBingo", "apiHandlerJokerBonus", "apiHandlerGiantJackpot");
+        Add<UnityMainThreadDispatcher>("UnityMainThreadDispatcher");
+        Add<InactivityDetector>("InactivityDetector");
+        Add<DeviceCheck>("DeviceCheck");
+        Add<SocketIOManager>("SocketIOManager");
+    }
+
+    static void MainMenu()
+    {
+        MainMenuManager menu = Add<MainMenuManager>("MainMenuManager");
+        menu.isExeBuild = true;
+        menu.mainMenuScence = "Login";
+        menu.Dispatcher = Object.FindObjectOfType<UnityMainThreadDispatcher>()?.gameObject;
+        menu.pointsManager = Add<PointsManager>("PointsManager");
+        menu.pointsTransfer = Add<PointsTransfer>("PointsTransfer");
+        Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
+        Add<AnimateBottomText>("AnimateBottomText");
+        Add<ButtonHighlight>("ButtonHighlight");
+        foreach (string game in s_Games) Button(game.Replace(" ", ""), null, () => menu.OpenGame(game));
+    }
+}

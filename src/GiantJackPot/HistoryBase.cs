@@ -1,0 +1,13 @@
+using TMPro;
+using UnityEngine;
+
+namespace GiantJackPot
+{
+    /// <summary>
+    /// Holds the result text of a single history entry.
+    /// </summary>
+    public class HistoryBase : MonoBehaviour
+    {
+        public TextMeshProUGUI m_HistoryResult;
+    }
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace _7up7Down
+{
+    /// <summary>
+    /// Singleton that holds the draw history strip: one card image per past result.
+    /// </summary>
+    public class GameHistoryHandler : MonoBehaviour
+    {
+        public Transform m_HistoryBaseParent;
+        public Image m_HistoryPrefab;
+        public static GameHistoryHandler Instance { get; private set; }
+
+        private void Awake()
+        {
+            if (Instance == null)
+            {
+                Instance = this;
+            }
+            else
+            {
+                Destroy(gameObject);
+            }
+        }
+
+        public void ClearAllData()
+        {
+            foreach (Transform _items in m_HistoryBaseParent)
+                Destroy(_items.gameObject);
+        }
+
+        /// <summary>
+        /// The card art is the header cards' own, loaded from Resources under "7up7Down/" plus the
+        /// card id. A missing sprite is logged and the item keeps the prefab's sprite.
+        /// </summary>
+        public void AddHistoryItem(string result)
+        {
+            Image _s = Instantiate(m_HistoryPrefab, m_HistoryBaseParent);
+            Sprite cardSprite = Resources.Load<Sprite>("7up7Down/" + result);
+            if (cardSprite == null)
+            {
+                Debug.LogWarning("Card sprite not found at Resources/7up7Down/" + result);
+                return;
+            }
+            _s.sprite = cardSprite;
+        }
+    }
+}
