@@ -201,7 +201,7 @@ namespace _7up7Down
                         Debug.Log("🔁 No win amount. Continue next round.");
                     }
                 }
-                else if (winAmount > 0)
+                else if (m_SocketWinAmount > 0)
                 {
                     Debug.Log("✅ First round completed. Saving PlayerPrefs.");
                     PlayerPrefs.SetInt("FirstRoundCompleted7Up7Down", 1);
@@ -228,6 +228,12 @@ namespace _7up7Down
         {
             lastSocketTimerUpdateTime = Time.time;  // ✅ mark fresh socket update
 
+            if (!hasNoTouchBeenDisabled)
+            {
+                m_NoTouchObject.SetActive(false);
+                hasNoTouchBeenDisabled = true;
+            }
+
             if (isUsingLocalTimer)
                 return;
 
@@ -235,12 +241,6 @@ namespace _7up7Down
             // time reaches 14 or more.
             if (time == 0 && !m_IsSocketGameOver)
                 HandleZeroTime();
-
-            if (!hasNoTouchBeenDisabled)
-            {
-                m_NoTouchObject.SetActive(false);
-                hasNoTouchBeenDisabled = true;
-            }
         }
 
         private void UpdateTimerUI(float time)

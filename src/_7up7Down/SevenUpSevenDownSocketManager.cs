@@ -133,6 +133,13 @@ namespace _7up7Down
 
                 if (data.type == "bet")
                 {
+                    // ApiHandler opens the bet buttons on its previous-bet reply only if a tick
+                    // has already allowed betting; when the reply came first, the first betting
+                    // tick after entering opens them (not in the last 2 s, when betting closes).
+                    if (!UIManager.Instance.socketBetAllowed && totalSeconds > 2)
+                    {
+                        UIManager.Instance.SetButtonInteractable(true);
+                    }
                     UIManager.Instance.socketBetAllowed = true;
                     ApiHandler.Instance.ProcessSocketTimer(totalSeconds);
                 }
