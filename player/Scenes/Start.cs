@@ -38,6 +38,7 @@ static partial class Program
 
     static void MainMenu()
     {
+        Add<NetworkConnectivity>("NetworkConnectivity");
         MainMenuManager menu = Add<MainMenuManager>("MainMenuManager");
         menu.isExeBuild = true;
         menu.mainMenuScence = "Login";

@@ -108,10 +108,16 @@ namespace Game.Tests
         }
 
         /// <summary>Runs `show` and returns the line that describes the object at this path.</summary>
-        public string Show(string path)
+        public string Show(string path) => ShowAll().FirstOrDefault(l => Regex.IsMatch(l, "^show " + Regex.Escape(path) + "( |$)"))
+            ?? throw new Xunit.Sdk.XunitException("not shown: " + path);
+
+        /// <summary>Runs `show` and returns its lines, one per active object.</summary>
+        public List<string> ShowAll()
         {
             Send("show");
-            return WaitFor("^show " + Regex.Escape(path) + "( |$)");
+            var lines = new List<string>();
+            for (string l = WaitFor("^(show |shown$)"); l != "shown"; l = WaitFor("^(show |shown$)")) lines.Add(l);
+            return lines;
         }
 
         public JObject Prefs => JObject.Parse(File.ReadAllText(PrefsFile));

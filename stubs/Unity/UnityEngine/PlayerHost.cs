@@ -31,7 +31,7 @@ namespace UnityEngine
             while (!Engine.s_Quit)
             {
                 DateTime start = DateTime.UtcNow;
-                while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit)
+                while (Time.realtimeSinceStartup >= s_BusyUntil && Time.frameCount > SceneManager.s_LoadedFrame && !Engine.s_Quit)
                 {
                     if (s_Held.go is not null) Release();
                     else if (s_Commands.TryTake(out string cmd)) Run(cmd.Trim());
@@ -74,6 +74,7 @@ namespace UnityEngine
                     break;
                 case "show":
                     foreach (GameObject go in Engine.AllObjects().Where(g => g.activeInHierarchy)) Engine.Out("show " + Describe(go));
+                    Engine.Out("shown");
                     break;
                 case "quit":
                     Application.Quit();
@@ -155,6 +156,7 @@ namespace UnityEngine.SceneManagement
     {
         internal static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         static string s_Pending;
+        internal static int s_LoadedFrame = -1;
         static Scene s_Active;
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -184,6 +186,7 @@ namespace UnityEngine.SceneManagement
                 Engine.Release();
             }
             if (EventSystem.current == null) new GameObject("EventSystem", typeof(EventSystem));
+            s_LoadedFrame = Time.frameCount;
             Engine.Out("scene " + name);
             sceneLoaded?.Invoke(s_Active, LoadSceneMode.Single);
         }

@@ -164,7 +164,14 @@ namespace UnityEngine
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
-        public static void Save() { lock (Values) System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
+        public static void Save()
+        {
+            lock (Values)
+            {
+                System.IO.File.WriteAllText(File + ".tmp", JsonConvert.SerializeObject(Values, Formatting.Indented));
+                System.IO.File.Move(File + ".tmp", File, true);
+            }
+        }
     }
 
     public static class JsonUtility
