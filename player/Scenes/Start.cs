@@ -43,7 +43,19 @@ static partial class Program
         menu.mainMenuScence = "Login";
         menu.Dispatcher = Object.FindObjectOfType<UnityMainThreadDispatcher>()?.gameObject;
         menu.pointsManager = Add<PointsManager>("PointsManager");
+        // The row object PointsManager clones (kept inactive) carries both row components on one set of texts.
+        RecieveData row = Add<RecieveData>("PointsRow", menu.pointsManager.transform);
+        TransferData rowData = row.gameObject.AddComponent<TransferData>();
+        row.usernameText = rowData.usernameText = Add<TMPro.TextMeshProUGUI>("Username", row.transform);
+        row.amountText = rowData.amountText = Add<TMPro.TextMeshProUGUI>("Amount", row.transform);
+        row.statusText = rowData.statusText = Add<TMPro.TextMeshProUGUI>("Status", row.transform);
+        row.gameObject.SetActive(false);
+        Set(menu.pointsManager, "m_RowPrefab", row.gameObject);
+        Set(menu.pointsManager, "m_ReceivablesParent", Add<RectTransform>("Receivables", menu.pointsManager.transform));
+        Set(menu.pointsManager, "m_TransferablesParent", Add<RectTransform>("Transferables", menu.pointsManager.transform));
         menu.pointsTransfer = Add<PointsTransfer>("PointsTransfer");
+        Set(menu.pointsTransfer, "m_ReceiverIdInput", Add<UnityEngine.UI.Image>("ReceiverIdInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
+        Set(menu.pointsTransfer, "m_AmountInput", Add<UnityEngine.UI.Image>("AmountInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
         Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
         Add<AnimateBottomText>("AnimateBottomText");
         Add<ButtonHighlight>("ButtonHighlight");

@@ -425,6 +425,9 @@ namespace UnityEngine
 
         // ---- the frame -------------------------------------------------------------------
 
+        // A behaviour awaiting its Start: as in Unity, input waits until Start has run in the next frame.
+        internal static bool StartPending => s_Behaviours.Any(mb => !mb.m_Started && mb.m_Awoken && !mb.m_Destroyed && mb.isActiveAndEnabled);
+
         internal static void Frame()
         {
             Time.Advance();

@@ -31,7 +31,7 @@ namespace UnityEngine
             while (!Engine.s_Quit)
             {
                 DateTime start = DateTime.UtcNow;
-                while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit)
+                while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit && !Engine.StartPending)
                 {
                     if (s_Held.go is not null) Release();
                     else if (s_Commands.TryTake(out string cmd)) Run(cmd.Trim());
