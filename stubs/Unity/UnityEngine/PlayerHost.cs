@@ -31,7 +31,7 @@ namespace UnityEngine
             while (!Engine.s_Quit)
             {
                 DateTime start = DateTime.UtcNow;
-                while (Time.realtimeSinceStartup >= s_BusyUntil && Time.frameCount > SceneManager.s_LoadedFrame && !Engine.s_Quit)
+                while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit && !Engine.StartPending)
                 {
                     if (s_Held.go is not null) Release();
                     else if (s_Commands.TryTake(out string cmd)) Run(cmd.Trim());
@@ -156,7 +156,6 @@ namespace UnityEngine.SceneManagement
     {
         internal static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         static string s_Pending;
-        internal static int s_LoadedFrame = -1;
         static Scene s_Active;
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -186,7 +185,6 @@ namespace UnityEngine.SceneManagement
                 Engine.Release();
             }
             if (EventSystem.current == null) new GameObject("EventSystem", typeof(EventSystem));
-            s_LoadedFrame = Time.frameCount;
             Engine.Out("scene " + name);
             sceneLoaded?.Invoke(s_Active, LoadSceneMode.Single);
         }
