@@ -114,7 +114,7 @@ namespace DG.Tweening
     {
         readonly List<(float at, Tween tween, Action callback)> m_Items = new List<(float, Tween, Action)>();
         float m_LastAppend;
-        float m_Position;
+        float m_Position = -1;
 
         internal Sequence() { m_Ease = Ease.Linear; DOTween.Add(this); }
 

@@ -29,7 +29,9 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.m_Persistent = true;
+            // As in Unity, only a root object is kept; on a child it warns and does nothing.
+            if (go != null && go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+            else if (go != null) go.m_Persistent = true;
         }
 
         public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null);
