@@ -33,8 +33,6 @@ namespace UnityEngine
                 DateTime start = DateTime.UtcNow;
                 while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit && !Engine.StartPending)
                 {
-                    // As in Unity, a scene that has just loaded runs its Start before any input.
-                    if (SceneManager.s_Loaded) { SceneManager.s_Loaded = false; break; }
                     if (s_Held.go is not null) Release();
                     else if (s_Commands.TryTake(out string cmd)) Run(cmd.Trim());
                     else if (s_Commands.IsCompleted) Engine.Quit();
@@ -158,7 +156,6 @@ namespace UnityEngine.SceneManagement
     {
         internal static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         static string s_Pending;
-        internal static bool s_Loaded;
         static Scene s_Active;
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -188,7 +185,6 @@ namespace UnityEngine.SceneManagement
                 Engine.Release();
             }
             if (EventSystem.current == null) new GameObject("EventSystem", typeof(EventSystem));
-            s_Loaded = true;
             Engine.Out("scene " + name);
             sceneLoaded?.Invoke(s_Active, LoadSceneMode.Single);
         }
