@@ -1,6 +1,8 @@
 // Scene builders: Splash, Login and MainMenu.
+using System.Collections.Generic;
 using PimDeWitte.UnityMainThreadDispatcher;
 using UnityEngine;
+using UnityEngine.UI;
 
 static partial class Program
 {
@@ -44,9 +46,15 @@ static partial class Program
         menu.Dispatcher = Object.FindObjectOfType<UnityMainThreadDispatcher>()?.gameObject;
         menu.pointsManager = Add<PointsManager>("PointsManager");
         menu.pointsTransfer = Add<PointsTransfer>("PointsTransfer");
-        Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
+        ExeLocationPanelAnim locationPanel = Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
+        locationPanel.loadingImages = new List<Image>();
+        for (int i = 1; i <= 6; i++) locationPanel.loadingImages.Add(Add<Image>("LoadingImage" + i, locationPanel.transform));
+        locationPanel.gameObject.SetActive(false);
+        menu.m_ExeLocationPanel = locationPanel.gameObject;
         Add<AnimateBottomText>("AnimateBottomText");
-        Add<ButtonHighlight>("ButtonHighlight");
+        ButtonHighlight highlight = Add<ButtonHighlight>("ButtonHighlight");
+        highlight.buttons = new Button[3];
+        highlight.glows = new GameObject[3];
         foreach (string game in s_Games) Button(game.Replace(" ", ""), null, () => menu.OpenGame(game));
     }
 }

@@ -135,6 +135,9 @@ namespace UnityEngine
             if (sel != null) s += " interactable=" + sel.interactable.ToString().ToLowerInvariant();
             UI.Image image = go.GetComponent<UI.Image>();
             if (image != null) s += " sprite=" + (image.sprite == null ? "none" : image.sprite.name) + " alpha=" + image.color.a.ToString("0.##", CultureInfo.InvariantCulture) + (image.enabled ? "" : " disabled");
+            UI.Graphic graphic = go.GetComponent<UI.Graphic>();
+            Color32 rgb = graphic != null ? graphic.color : Color.white;
+            if (rgb.r != 255 || rgb.g != 255 || rgb.b != 255) s += $" color={rgb.r:X2}{rgb.g:X2}{rgb.b:X2}";
             return s;
         }
     }
