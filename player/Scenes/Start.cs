@@ -1,6 +1,8 @@
 // Scene builders: Splash, Login and MainMenu.
+using System.Collections.Generic;
 using PimDeWitte.UnityMainThreadDispatcher;
 using UnityEngine;
+using UnityEngine.UI;
 
 static partial class Program
 {
@@ -55,11 +57,17 @@ static partial class Program
         Set(menu.pointsManager, "m_ReceivablesParent", Add<RectTransform>("Receivables", menu.pointsManager.transform));
         Set(menu.pointsManager, "m_TransferablesParent", Add<RectTransform>("Transferables", menu.pointsManager.transform));
         menu.pointsTransfer = Add<PointsTransfer>("PointsTransfer");
-        Set(menu.pointsTransfer, "m_ReceiverIdInput", Add<UnityEngine.UI.Image>("ReceiverIdInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
-        Set(menu.pointsTransfer, "m_AmountInput", Add<UnityEngine.UI.Image>("AmountInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
-        Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
+        Set(menu.pointsTransfer, "m_ReceiverIdInput", Add<Image>("ReceiverIdInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
+        Set(menu.pointsTransfer, "m_AmountInput", Add<Image>("AmountInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
+        ExeLocationPanelAnim locationPanel = Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
+        locationPanel.loadingImages = new List<Image>();
+        for (int i = 1; i <= 6; i++) locationPanel.loadingImages.Add(Add<Image>("LoadingImage" + i, locationPanel.transform));
+        locationPanel.gameObject.SetActive(false);
+        menu.m_ExeLocationPanel = locationPanel.gameObject;
         Add<AnimateBottomText>("AnimateBottomText");
-        Add<ButtonHighlight>("ButtonHighlight");
+        ButtonHighlight highlight = Add<ButtonHighlight>("ButtonHighlight");
+        highlight.buttons = new Button[3];
+        highlight.glows = new GameObject[3];
         foreach (string game in s_Games) Button(game.Replace(" ", ""), null, () => menu.OpenGame(game));
     }
 }
