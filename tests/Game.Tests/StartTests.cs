@@ -111,11 +111,11 @@ namespace Game.Tests
         {
             using var p = new PlayerSession();
             p.LogIn("10000002", "pass1002");
-            p.Show("MainMenuManager/m_ExeLocationPanel");
+            p.Show("ExeLocationPanelAnim");
             p.WaitFor("^log: Location saved → Closing Chrome$", 10);
             string pid = Regex.Match(p.WaitFor("^log: Killed Chrome process PID: "), @"\d+$").Value;
             p.Send("wait 2");
-            Assert.DoesNotContain(p.ShowAll(), l => l.StartsWith("show MainMenuManager/m_ExeLocationPanel"));
+            Assert.DoesNotContain(p.ShowAll(), l => l.StartsWith("show ExeLocationPanelAnim"));
             Assert.False(System.IO.Directory.Exists("/proc/" + pid));
         }
 
