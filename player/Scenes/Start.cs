@@ -1,6 +1,8 @@
 // Scene builders: Splash, Login and MainMenu.
+using System.Collections.Generic;
 using PimDeWitte.UnityMainThreadDispatcher;
 using UnityEngine;
+using UnityEngine.UI;
 
 static partial class Program
 {
@@ -38,15 +40,34 @@ static partial class Program
 
     static void MainMenu()
     {
+        Add<NetworkConnectivity>("NetworkConnectivity");
         MainMenuManager menu = Add<MainMenuManager>("MainMenuManager");
         menu.isExeBuild = true;
         menu.mainMenuScence = "Login";
         menu.Dispatcher = Object.FindObjectOfType<UnityMainThreadDispatcher>()?.gameObject;
         menu.pointsManager = Add<PointsManager>("PointsManager");
+        // The row object PointsManager clones (kept inactive) carries both row components on one set of texts.
+        RecieveData row = Add<RecieveData>("PointsRow", menu.pointsManager.transform);
+        TransferData rowData = row.gameObject.AddComponent<TransferData>();
+        row.usernameText = rowData.usernameText = Add<TMPro.TextMeshProUGUI>("Username", row.transform);
+        row.amountText = rowData.amountText = Add<TMPro.TextMeshProUGUI>("Amount", row.transform);
+        row.statusText = rowData.statusText = Add<TMPro.TextMeshProUGUI>("Status", row.transform);
+        row.gameObject.SetActive(false);
+        Set(menu.pointsManager, "m_RowPrefab", row.gameObject);
+        Set(menu.pointsManager, "m_ReceivablesParent", Add<RectTransform>("Receivables", menu.pointsManager.transform));
+        Set(menu.pointsManager, "m_TransferablesParent", Add<RectTransform>("Transferables", menu.pointsManager.transform));
         menu.pointsTransfer = Add<PointsTransfer>("PointsTransfer");
-        Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
+        Set(menu.pointsTransfer, "m_ReceiverIdInput", Add<Image>("ReceiverIdInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
+        Set(menu.pointsTransfer, "m_AmountInput", Add<Image>("AmountInput", menu.pointsTransfer.transform).gameObject.AddComponent<TMPro.TMP_InputField>());
+        ExeLocationPanelAnim locationPanel = Add<ExeLocationPanelAnim>("ExeLocationPanelAnim");
+        locationPanel.loadingImages = new List<Image>();
+        for (int i = 1; i <= 6; i++) locationPanel.loadingImages.Add(Add<Image>("LoadingImage" + i, locationPanel.transform));
+        locationPanel.gameObject.SetActive(false);
+        menu.m_ExeLocationPanel = locationPanel.gameObject;
         Add<AnimateBottomText>("AnimateBottomText");
-        Add<ButtonHighlight>("ButtonHighlight");
+        ButtonHighlight highlight = Add<ButtonHighlight>("ButtonHighlight");
+        highlight.buttons = new Button[3];
+        highlight.glows = new GameObject[3];
         foreach (string game in s_Games) Button(game.Replace(" ", ""), null, () => menu.OpenGame(game));
     }
 }

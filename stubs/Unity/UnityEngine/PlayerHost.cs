@@ -31,7 +31,7 @@ namespace UnityEngine
             while (!Engine.s_Quit)
             {
                 DateTime start = DateTime.UtcNow;
-                while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit)
+                while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit && !Engine.StartPending)
                 {
                     if (s_Held.go is not null) Release();
                     else if (s_Commands.TryTake(out string cmd)) Run(cmd.Trim());
@@ -74,6 +74,7 @@ namespace UnityEngine
                     break;
                 case "show":
                     foreach (GameObject go in Engine.AllObjects().Where(g => g.activeInHierarchy)) Engine.Out("show " + Describe(go));
+                    Engine.Out("shown");
                     break;
                 case "quit":
                     Application.Quit();
@@ -135,6 +136,9 @@ namespace UnityEngine
             if (sel != null) s += " interactable=" + sel.interactable.ToString().ToLowerInvariant();
             UI.Image image = go.GetComponent<UI.Image>();
             if (image != null) s += " sprite=" + (image.sprite == null ? "none" : image.sprite.name) + " alpha=" + image.color.a.ToString("0.##", CultureInfo.InvariantCulture) + (image.enabled ? "" : " disabled");
+            UI.Graphic graphic = go.GetComponent<UI.Graphic>();
+            Color32 rgb = graphic != null ? graphic.color : Color.white;
+            if (rgb.r != 255 || rgb.g != 255 || rgb.b != 255) s += $" color={rgb.r:X2}{rgb.g:X2}{rgb.b:X2}";
             return s;
         }
     }
