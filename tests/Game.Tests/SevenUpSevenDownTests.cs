@@ -22,17 +22,16 @@ namespace Game.Tests
             using var p = Enter(settle: false);
             p.Show("NoTouch");
             int first = Int(p.WaitFor(@"^text Timer: \d\d$", 15));
-            p.Send("click NoTouch");
-            p.WaitFor("^warning: no active object NoTouch$", 2);
+            Assert.Null(Shown(p.ShowAll(), "NoTouch"));
             if (first > 0) p.WaitFor($"^text Timer: {first - 1:00}$", 3);
             Assert.True(p.Saw($@"^text PlayerData/Balance: {Balance(p)}\.00$"));
 
             WaitBetting(p, 3);
             Assert.Contains("interactable=true", p.Show("Chips/Chip1"));
             Assert.Contains("interactable=true", p.Show("SevenUp"));
-            p.Send("show");
-            for (int i = 0; i < 10; i++) Assert.Matches(@" sprite=([1-9]|1[0-3]) ", p.WaitFor(@"^show History/HistoryItem\(Clone\)", 3));
-            Assert.DoesNotContain("HistoryItem(Clone)", p.WaitFor("^show "));
+            var history = p.ShowAll().Where(l => l.StartsWith("show History/HistoryItem(Clone) ")).ToList();
+            Assert.Equal(10, history.Count);
+            Assert.All(history, l => Assert.Matches(@" sprite=([1-9]|1[0-3]) ", l));
             string title = p.Show("Title");
             p.Send("wait 1.2");
             Assert.NotEqual(title, p.Show("Title"));
@@ -101,21 +100,20 @@ namespace Game.Tests
         {
             using var p = Enter();
             WaitBetting(p, 8);
-            p.Send("click Chip50", "click SevenUp", "click TimerGlowYellow");
-            p.WaitFor("^warning: no active object TimerGlowYellow$");
+            p.Send("click Chip50", "click SevenUp");
             p.WaitFor(BetAccepted);
+            Assert.Null(Shown(p.ShowAll(), "TimerGlowYellow"));
             p.WaitFor("^text Timer: 05$", 60);
-            p.Send("show", "wait 0.1", "show", "wait 0.1", "show", "wait 0.1", "show");
-            p.WaitFor("^show TimerGlowYellow ", 3);
+            Assert.Contains(Enumerable.Range(0, 4).Select(_ => { p.Send("wait 0.1"); return Shown(p.ShowAll(), "TimerGlowYellow"); }), l => l != null);
 
             p.WaitFor("^text Timer: 02$", 5);
             Match win = Regex.Match(p.WaitFor(@"^log: Socket win: result \d+, amount \d+$", 3), @"result (\d+), amount (\d+)");
             int card = int.Parse(win.Groups[1].Value);
             Assert.Equal(card > 7 ? Win : 0, int.Parse(win.Groups[2].Value));
-            p.Show("TimerGlowRed");
-            Assert.Contains("interactable=false", p.Show("Chips/Chip50"));
-            p.Send("click TimerGlowYellow");
-            p.WaitFor("^warning: no active object TimerGlowYellow$");
+            var closing = p.ShowAll();
+            Assert.NotNull(Shown(closing, "TimerGlowRed"));
+            Assert.Null(Shown(closing, "TimerGlowYellow"));
+            Assert.Contains("interactable=false", Shown(closing, "Chips/Chip50"));
 
             p.WaitFor("^text Timer: 00$", 3);
             if (card > 7) p.WaitFor($"^text WinAmount: {Win}$", 2);
@@ -129,10 +127,7 @@ namespace Game.Tests
             }
 
             p.WaitFor(@"^text PopUp/PopUpText: Next round starts in 00:09s\\n", 3);
-            p.Send("show");
-            string last = "";
-            for (int i = 0; i < 10; i++) last = p.WaitFor(@"^show History/HistoryItem\(Clone\)", 3);
-            Assert.Contains($" sprite={card} ", last);
+            Assert.Contains($" sprite={card} ", p.ShowAll().Last(l => l.StartsWith("show History/HistoryItem(Clone) ")));
             p.WaitFor(@"^text PopUp/PopUpText: Next round starts in 00:00s\\n", 12);
             p.WaitFor($"^text BottomMessage: {Regex.Escape(BetAgain)}$", 2);
             Assert.Contains("interactable=true", p.Show("Chips/Chip50"));
@@ -154,8 +149,10 @@ namespace Game.Tests
             } while (!(between && shown == after));
             Assert.Equal(after, Balance(p));
             Assert.True(p.Saw(@"^text WinAmount: [1-9]\d$"));
-            Assert.True(p.Saw("^text WinAmount: 0$"));
-            Assert.Contains("interactable=false", p.Show("Take"));
+            p.Send("wait 0.5");
+            var taken = p.ShowAll();
+            Assert.Contains("text=\"0\"", Shown(taken, "WinAmount"));
+            Assert.Contains("interactable=false", Shown(taken, "Take"));
         }
 
         [Fact]
@@ -170,8 +167,7 @@ namespace Game.Tests
             Assert.Contains($"\"totalBet\":\"{Win}\"", body);
             Assert.Contains("\"label\":\"7down\"", body);
             p.WaitFor(BetAccepted);
-            p.Send("click Rebet");
-            p.WaitFor("^warning: no active object Rebet$");
+            Assert.Null(Shown(p.ShowAll(), "Rebet"));
             p.Send("wait 2");
             p.Show("Rebet");
             Assert.Matches("interactable=false sprite=GameButtonDefaultSprite ", p.Show("Take"));
@@ -277,6 +273,9 @@ namespace Game.Tests
             }
             throw new TimeoutException("three sevens in a row");
         }
+
+        /// <summary>The `show` line of the object at this path, or null when it is not active.</summary>
+        static string Shown(System.Collections.Generic.List<string> shown, string path) => shown.FirstOrDefault(l => l.StartsWith("show " + path + " "));
 
         static string User(PlayerSession p) => (string)p.Prefs["UserId"];
         static string Game(PlayerSession p) => (string)p.Prefs["Game_7 Up 7 Down_Id"];
