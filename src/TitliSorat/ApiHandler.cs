@@ -178,8 +178,8 @@ namespace TitliSorat
                     {
                         float serverTime = minutes * 60 + seconds;
 
-                        // Only restart if server time is different
-                        if (serverTime != currentTime)
+                        // Only restart if server time is different, or the countdown has stopped
+                        if (serverTime != currentTime || timerCoroutine == null)
                         {
                             currentTime = serverTime;
 
@@ -234,6 +234,7 @@ namespace TitliSorat
                             Debug.LogError("🛑 Timer is now frozen. Win amount exists after first round.");
                             UIManager.Instance.m_BottomMessageBox.text = "Please Take the Winning Points.";
                             isTimerFrozen = true;
+                            timerCoroutine = null;
                             yield break;
                         }
                         else

@@ -22,6 +22,7 @@ namespace TitliSorat
 		{
 			if (Instance != null && Instance != this)
 			{
+				Instance.m_Coins = m_Coins; // the kept manager shows the balance in this scene's text
 				Destroy(gameObject); // Destroy duplicate coin managers
 				return;
 			}

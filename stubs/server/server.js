@@ -65,7 +65,8 @@ function result(g, id, drawno) {
 const pending = (u, g) => u.pending[g.gameId] || 0;
 const addPending = (u, g, amount) => (u.pending[g.gameId] = pending(u, g) + amount);
 
-// ---- The round clock: every second each game counts down; the draw is settled at 2 s left ----
+// ---- The round clock: every second each game counts down; the draw is settled at 3 s left, so a
+// client whose own count runs up to a second ahead finds it settled when it shows 2 ----
 const mmss = (s) => `${String(Math.floor(s / 60)).padStart(2, '0')}:${String(s % 60).padStart(2, '0')}`;
 
 function tick(g) {
@@ -79,7 +80,7 @@ function tick(g) {
       g.round = newRound();
     }
   }
-  if (g.phase === 'bet' && g.left <= 2 && !g.round.settled && g.rule.draw) settle(g);
+  if (g.phase === 'bet' && g.left <= 3 && !g.round.settled && g.rule.draw) settle(g);
   io.to(g.gameId).emit('timer', { gameId: g.gameId, time: mmss(g.left), type: g.phase });
 }
 
@@ -211,7 +212,7 @@ api.get('/lastresults', (req, res) => {
   if (g) ok(res, { data: g.results.slice(-10).map((r) => drawOut(g, r)) });
 });
 
-// The latest settled draw: this round's from 2 s left on, else the last round's.
+// The latest settled draw: this round's from 3 s left on, else the last round's.
 api.get('/winresult', (req, res) => {
   const g = findGame(res, req.query.gameId);
   if (g) ok(res, { data: g.results.slice(-1).map((r) => drawOut(g, r)) });

@@ -135,6 +135,8 @@ namespace UnityEngine
             if (sel != null) s += " interactable=" + sel.interactable.ToString().ToLowerInvariant();
             UI.Image image = go.GetComponent<UI.Image>();
             if (image != null) s += " sprite=" + (image.sprite == null ? "none" : image.sprite.name) + " alpha=" + image.color.a.ToString("0.##", CultureInfo.InvariantCulture) + (image.enabled ? "" : " disabled");
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (group != null) s += " group=" + group.alpha.ToString("0.##", CultureInfo.InvariantCulture);
             return s;
         }
     }
