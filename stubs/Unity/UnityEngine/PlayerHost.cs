@@ -139,6 +139,8 @@ namespace UnityEngine
             UI.Graphic graphic = go.GetComponent<UI.Graphic>();
             Color32 rgb = graphic != null ? graphic.color : Color.white;
             if (rgb.r != 255 || rgb.g != 255 || rgb.b != 255) s += $" color={rgb.r:X2}{rgb.g:X2}{rgb.b:X2}";
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (group != null) s += " group=" + group.alpha.ToString("0.##", CultureInfo.InvariantCulture);
             return s;
         }
     }
