@@ -544,11 +544,13 @@ namespace GiantJackPot
                 // A value above 0 makes the timer freeze at 0 until the win is taken.
                 winAmount = response.winamount;
 
-                // A spin that RotateWheel started ends here, once the round's win amount is known.
+                // A spin that RotateWheel started ends here, once the round's win amount is known;
+                // the next round's bets must be accepted anew.
                 if (!UIManager.Instance.isWinAnimCompleted)
                 {
                     UIManager.Instance.isWinAnimCompleted = true;
                     UIManager.Instance.SetTotalWinAmountValue();
+                    UIManager.Instance.isBetAccepted = false;
                 }
 
 

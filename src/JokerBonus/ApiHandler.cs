@@ -453,11 +453,13 @@ namespace JokerBonus
                 Debug.Log("WIN-AMOUNT = " + response.winamount);
                 winAmount = response.winamount;
 
-                // A spin that RotateWheel started ends here, once the round's win amount is known.
+                // A spin that RotateWheel started ends here, once the round's win amount is known;
+                // the next round's bets must be accepted anew.
                 if (!UIManager.Instance.isWinAnimCompleted)
                 {
                     UIManager.Instance.isWinAnimCompleted = true;
                     UIManager.Instance.SetTotalWinAmountValue();
+                    UIManager.Instance.isBetAccepted = false;
                 }
 
                 // The previous-win check in UIManager runs only on the first successful win amount
