@@ -7,8 +7,8 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum Ease { Linear, InOutSine, OutQuad, InBack, OutBack }
+    public enum LoopType { Restart, Yoyo }
 
     public abstract class Tween
     {
@@ -18,17 +18,12 @@ namespace DG.Tweening
         internal LoopType m_LoopType;
         internal Ease m_Ease = Ease.OutQuad;
         internal Action m_OnComplete;
-        internal bool m_Killed, m_Paused, m_Started, m_Nested;
-        public bool IsActive() => !m_Killed;
-        public bool IsPlaying() => !m_Killed && !m_Paused;
+        internal bool m_Killed, m_Started, m_Nested;
         public void Kill(bool complete = false)
         {
             if (complete && !m_Killed) Goto(m_Duration, true);
             m_Killed = true;
         }
-        public void Play() => m_Paused = false;
-        public void Pause() => m_Paused = true;
-        public void Restart() { m_Time = 0; m_Loop = 0; m_Paused = false; }
 
         internal virtual void Begin() { }
         internal abstract void Goto(float time, bool forward);
@@ -39,27 +34,17 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1) / 2;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (float)Math.Pow(-2 * t + 2, 2) / 2;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1 - (float)Math.Pow(1 - t, 3);
-                case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - (float)Math.Pow(-2 * t + 2, 3) / 2;
                 case Ease.InBack: return (s + 1) * t * t * t - s * t * t;
                 case Ease.OutBack: return 1 + (s + 1) * (float)Math.Pow(t - 1, 3) + s * (float)Math.Pow(t - 1, 2);
-                case Ease.InOutBack: return t < 0.5f ? InBackHalf(2 * t) / 2 : 1 - InBackHalf(2 - 2 * t) / 2;
                 default: return 1 - (1 - t) * (1 - t);
             }
         }
-        static float InBackHalf(float t) => Evaluate(Ease.InBack, t);
 
         /// <summary>Advances by dt; returns false once the tween has finished or was killed.</summary>
         internal bool Advance(float dt)
         {
             if (m_Killed) return false;
-            if (m_Paused) return true;
             if (m_Target is UnityEngine.Object o && o == null) { m_Killed = true; return false; }
             if (!m_Started) { m_Started = true; Begin(); }
             m_Time += dt;
@@ -113,13 +98,11 @@ namespace DG.Tweening
     public class Sequence : Tween
     {
         readonly List<(float at, Tween tween, Action callback)> m_Items = new List<(float, Tween, Action)>();
-        float m_LastAppend;
         float m_Position = -1;
 
         internal Sequence() { m_Ease = Ease.Linear; DOTween.Add(this); }
 
-        public Sequence Append(Tween t) { m_LastAppend = m_Duration; return Insert(m_Duration, t); }
-        public Sequence Join(Tween t) => Insert(m_LastAppend, t);
+        public Sequence Append(Tween t) { return Insert(m_Duration, t); }
         public Sequence Insert(float atPosition, Tween t)
         {
             t.m_Nested = true;
@@ -184,7 +167,6 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.m_Loops = loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.m_Loops = loops; t.m_LoopType = loopType; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_OnComplete = () => action(); return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.m_Target = target; return t; }
     }
 
     public static class ShortcutExtensions
@@ -201,13 +183,11 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform t, Vector3 end, float duration) => Make(t, () => t.localScale, v => t.localScale = (Vector3)v, V3(end), duration);
         public static Tweener DOScale(this Transform t, float end, float duration) => t.DOScale(new Vector3(end, end, end), duration);
         public static Tweener DOLocalMove(this Transform t, Vector3 end, float duration, bool snapping = false) => Make(t, () => t.localPosition, v => t.localPosition = (Vector3)v, V3(end), duration);
-        public static Tweener DOMove(this Transform t, Vector3 end, float duration, bool snapping = false) => Make(t, () => t.position, v => t.position = (Vector3)v, V3(end), duration);
         public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration, bool snapping = false) =>
             Make(t, () => t.anchoredPosition.y, v => t.anchoredPosition = new Vector2(t.anchoredPosition.x, (float)v), (s, k) => (float)s + (end - (float)s) * k, duration);
         public static Tweener DOColor(this Graphic g, Color end, float duration) => Make(g, () => g.color, v => g.color = (Color)v, Col(end), duration);
         public static Tweener DOFade(this Graphic g, float end, float duration) =>
             Make(g, () => g.color.a, v => g.color = new Color(g.color.r, g.color.g, g.color.b, (float)v), (s, k) => (float)s + (end - (float)s) * k, duration);
-        public static Tweener DOFade(this CanvasGroup g, float end, float duration) => Make(g, () => g.alpha, v => g.alpha = (float)v, (s, k) => (float)s + (end - (float)s) * k, duration);
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
     }
 
@@ -219,6 +199,5 @@ namespace DG.Tweening
     public static class DOTweenModuleUI
     {
         public static Tweener DOFade(Image target, float endValue, float duration) => target.DOFade(endValue, duration);
-        public static Tweener DOFade(CanvasGroup target, float endValue, float duration) => target.DOFade(endValue, duration);
     }
 }

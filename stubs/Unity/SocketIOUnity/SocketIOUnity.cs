@@ -9,6 +9,5 @@ public class SocketIOUnity : SocketIO
 
     public void Connect() => _ = ConnectAsync();
     public void Disconnect() => _ = DisconnectAsync();
-    public void Emit(string eventName, params object[] data) => _ = EmitAsync(eventName, data);
     public void EmitStringAsJSON(string eventName, string json) => _ = EmitAsync(eventName, JToken.Parse(json));
 }

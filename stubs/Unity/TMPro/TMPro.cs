@@ -7,8 +7,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { Left, Center, Right }
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
 
     public abstract class TMP_Text : MaskableGraphic
     {
@@ -25,40 +23,27 @@ namespace TMPro
             }
         }
         public float fontSize { get; set; } = 36f;
-        public FontStyles fontStyle { get; set; }
-        public TextAlignmentOptions alignment { get; set; }
-        public void SetText(string value) => text = value;
         public void ForceMeshUpdate() { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public class TMP_InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum InputType { Standard, AutoCorrect, Password }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum ContentType { Standard, IntegerNumber, Password }
+        public enum InputType { Standard, Password }
+        public enum LineType { SingleLine }
         public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
-        public class SelectionEvent : UnityEvent<string> { }
 
         [SerializeField] internal string m_Text = "";
         [SerializeField] internal int m_CharacterLimit;
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
-        public SelectionEvent onSelect { get; set; } = new SelectionEvent();
-        public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
         public ContentType contentType { get; set; }
         public InputType inputType { get; set; }
         public LineType lineType { get; set; }
         public int caretPosition { get; set; }
         public char asteriskChar { get; set; } = '*';
         public bool richText { get; set; } = true;
-        public bool isFocused { get; private set; }
-        public TMP_Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
 
         public int characterLimit
         {
@@ -87,8 +72,7 @@ namespace TMPro
             if (notify) onValueChanged.Invoke(value);
         }
 
-        public void ActivateInputField() { isFocused = true; Select(); }
-        public void DeactivateInputField() => isFocused = false;
+        public void ActivateInputField() { Select(); }
         public void ForceLabelUpdate() { }
     }
 }

@@ -7,11 +7,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         internal byte[] m_Data;
-        public string contentType { get; set; }
-        public void Dispose() { }
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -19,24 +17,19 @@ namespace UnityEngine.Networking
         public UploadHandlerRaw(byte[] data) { m_Data = data; }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] m_Data = Array.Empty<byte>();
-        public byte[] data => m_Data;
         public string text => Encoding.UTF8.GetString(m_Data);
-        public void Dispose() { }
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
         static readonly HttpClient s_Client = new HttpClient();
         readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 
@@ -48,9 +41,7 @@ namespace UnityEngine.Networking
         public Result result { get; private set; }
         public string error { get; private set; }
         public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
 
-        public UnityWebRequest() { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
         {
@@ -59,25 +50,12 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, "DELETE", new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            UnityWebRequest r = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData ?? ""))));
-            r.uploadHandler.contentType = "application/x-www-form-urlencoded";
-            return r;
-        }
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-        {
-            UnityWebRequest r = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            r.uploadHandler.contentType = contentType;
-            return r;
-        }
 
         public void SetRequestHeader(string name, string value) => m_Headers[name] = value;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation { webRequest = this };
+            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
             Task.Run(async () =>
             {
                 try
@@ -86,7 +64,7 @@ namespace UnityEngine.Networking
                     if (uploadHandler?.m_Data != null)
                     {
                         msg.Content = new ByteArrayContent(uploadHandler.m_Data);
-                        string type = m_Headers.TryGetValue("Content-Type", out string t) ? t : uploadHandler.contentType ?? "application/octet-stream";
+                        string type = m_Headers.TryGetValue("Content-Type", out string t) ? t : "application/octet-stream";
                         msg.Content.Headers.TryAddWithoutValidation("Content-Type", type);
                     }
                     foreach (var h in m_Headers)
@@ -108,7 +86,6 @@ namespace UnityEngine.Networking
                     result = Result.ConnectionError;
                     error = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host";
                 }
-                isDone = true;
                 op.m_Done = true;
             });
             return op;

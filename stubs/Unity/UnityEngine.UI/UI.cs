@@ -13,8 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> m_Calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke()
         {
             foreach (UnityAction call in m_Calls.ToArray())
@@ -27,8 +25,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke(T0 arg)
         {
             foreach (UnityAction<T0> call in m_Calls.ToArray())
@@ -56,12 +52,9 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0, Right = 1 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public int pointerId { get; set; } = -1;
-        public Vector2 position { get; set; }
     }
 
     public interface IEventSystemHandler { }
@@ -78,7 +71,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] internal bool m_Interactable = true;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public bool IsInteractable() => m_Interactable;
         public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
     }
 
@@ -96,24 +88,14 @@ namespace UnityEngine.UI
     {
         [SerializeField] internal Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         [SerializeField] internal Sprite m_Sprite;
-        [SerializeField] internal float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public bool preserveAspect { get; set; }
-        public void SetNativeSize() { }
     }
 }
 
@@ -122,9 +104,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         [SerializeField] internal float m_Alpha = 1f;
-        [SerializeField] internal bool m_Interactable = true, m_BlocksRaycasts = true;
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
     }
 }

@@ -255,7 +255,6 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat) => s_Invokes.Add((mb, method, Time.time + time, repeat));
         internal static void CancelInvoke(MonoBehaviour mb, string method) => s_Invokes.RemoveAll(i => i.owner == (object)mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => s_Invokes.Any(i => i.owner == (object)mb && i.method == method);
 
         // ---- Instantiate -----------------------------------------------------------------
 
@@ -282,12 +281,10 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(source.gameObject.name, source is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             go.m_Active = source.gameObject.m_Active;
-            go.tag = source.gameObject.tag;
             if (parent != null) go.transform.SetParent(parent, false);
             go.transform.localPosition = source.localPosition;
             go.transform.localRotation = source.localRotation;
             go.transform.localScale = source.localScale;
-            if (source is RectTransform rt) ((RectTransform)go.transform).sizeDelta = rt.sizeDelta;
             map[source.gameObject] = go;
             map[source] = go.transform;
             foreach (Component c in source.gameObject.m_Components.Where(c => !(c is Transform)))

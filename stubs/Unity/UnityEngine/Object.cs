@@ -21,11 +21,9 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_Destroyed;
         public override int GetHashCode() => base.GetHashCode();
-        public int GetInstanceID() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -34,21 +32,9 @@ namespace UnityEngine
             else if (go != null) go.m_Persistent = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Instantiate(original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => Engine.Instantiate(original, parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Place(Engine.Instantiate(original, null), position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Place(Engine.Instantiate(original, parent), position, rotation);
-        static T Place<T>(T clone, Vector3 position, Quaternion rotation) where T : Object
-        {
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            t.position = position;
-            t.rotation = rotation;
-            return clone;
-        }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => Engine.Find<T>(includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.Find<T>(false).ToArray();
     }
 
@@ -58,9 +44,7 @@ namespace UnityEngine
         internal bool m_Active = true;
         internal bool m_Persistent;
         public Transform transform { get; }
-        public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -69,10 +53,8 @@ namespace UnityEngine
             foreach (Type c in components.Where(c => !typeof(Transform).IsAssignableFrom(c))) AddComponent(c);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => !m_Destroyed && m_Active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
         public void SetActive(bool value)
         {
             if (m_Active == value) return;
@@ -89,17 +71,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy).SelectMany(t => t.gameObject.m_Components.OfType<T>()).ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
 
-        public static GameObject Find(string name) => Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
     public class Component : Object
@@ -108,14 +80,7 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.transform;
         public new string name { get => m_GameObject.name; set => m_GameObject.name = value; }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-        public bool CompareTag(string t) => m_GameObject.tag == t;
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
         public override string ToString() => (m_GameObject?.name ?? "") + " (" + GetType().Name + ")";
     }
 
@@ -143,12 +108,10 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Transform parent { get => m_Parent; set => SetParent(value); }
-        public Transform root => m_Parent == null ? this : m_Parent.root;
+        public Transform parent => m_Parent;
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
         public IEnumerator GetEnumerator() => m_Children.ToList().GetEnumerator();
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             bool was = gameObject.activeInHierarchy;
@@ -159,25 +122,6 @@ namespace UnityEngine
             else Engine.s_Roots.Add(gameObject);
             if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, was);
         }
-        public int GetSiblingIndex() => m_Parent?.m_Children.IndexOf(this) ?? 0;
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null) return;
-            m_Parent.m_Children.Remove(this);
-            m_Parent.m_Children.Insert(Math.Clamp(index, 0, m_Parent.m_Children.Count), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (string part in path.Split('/'))
-            {
-                t = t.m_Children.FirstOrDefault(c => c.gameObject.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
         internal IEnumerable<Transform> SelfAndDescendants()
         {
             yield return this;
@@ -185,20 +129,12 @@ namespace UnityEngine
                 foreach (Transform d in c.SelfAndDescendants()) yield return d;
         }
 
-        public Vector3 position
-        {
-            get => m_Parent == null ? localPosition : m_Parent.position + m_Parent.rotation * Vector3.Scale(m_Parent.lossyScale, localPosition);
-            set => localPosition = m_Parent == null ? value : Vector3.Scale(Quaternion.Inverse(m_Parent.rotation) * (value - m_Parent.position), Inverse(m_Parent.lossyScale));
-        }
-        public Vector3 lossyScale => m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale);
-        static Vector3 Inverse(Vector3 v) => new Vector3(v.x == 0 ? 0 : 1 / v.x, v.y == 0 ? 0 : 1 / v.y, v.z == 0 ? 0 : 1 / v.z);
         public Quaternion rotation
         {
             get => m_Parent == null ? localRotation : m_Parent.rotation * localRotation;
             set => localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
     }
@@ -206,6 +142,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
     }
 }

@@ -99,7 +99,7 @@ namespace UnityEngine
         {
             GameObject go = Named(name);
             if (go == null) { Engine.Out("warning: no active object " + name); return null; }
-            PointerEventData data = new PointerEventData(EventSystem.current) { button = button, pointerPress = go };
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = button };
             Input.Press(KeyCode.Mouse0 + (int)button);
             EventSystem.current.SetSelectedGameObject(go);
             foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) Safe(() => h.OnPointerDown(data));
@@ -148,13 +148,11 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
@@ -166,7 +164,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => s_Active;
         public static void LoadScene(string sceneName) => s_Pending = sceneName;
-        public static void LoadScene(int sceneBuildIndex) => s_Pending = s_Builders.Keys.ElementAtOrDefault(sceneBuildIndex) ?? sceneBuildIndex.ToString();
 
         internal static void LoadPending()
         {
@@ -179,7 +176,7 @@ namespace UnityEngine.SceneManagement
                 return;
             }
             foreach (GameObject root in Engine.s_Roots.Where(r => !r.m_Persistent).ToList()) Engine.DestroyNow(root);
-            s_Active = new Scene { name = name, buildIndex = s_Builders.Keys.ToList().IndexOf(name) };
+            s_Active = new Scene { name = name };
             Engine.Hold();
             List<Component> created;
             try { build(); }

@@ -19,9 +19,6 @@ namespace UnityEngine
         static double s_Last;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
         internal static void Advance()
         {
@@ -29,19 +26,16 @@ namespace UnityEngine
             deltaTime = (float)Math.Min(now - s_Last, 0.1);
             s_Last = now;
             time += deltaTime;
-            frameCount++;
         }
     }
 
     public enum KeyCode
     {
-        None, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
         Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2
+        KeypadEnter = 271,
+        Mouse0 = 323, Mouse1
     }
 
     public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
@@ -59,7 +53,6 @@ namespace UnityEngine
         public bool isEnabledByUser => !string.IsNullOrEmpty(Env);
         public LocationServiceStatus status => m_Status;
         public void Start() { m_Status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
-        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) => Start();
         public void Stop() { m_Status = LocationServiceStatus.Stopped; }
         public LocationInfo lastData
         {
@@ -78,13 +71,9 @@ namespace UnityEngine
         public static LocationService location { get; } = new LocationService();
         public static int touchCount => 0;
         public static bool anyKeyDown => s_Down.Count > 0;
-        public static bool anyKey => s_Down.Count > 0;
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
-        public static bool GetKey(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Down.Contains(key);
         public static bool GetMouseButtonDown(int button) => s_Down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => s_Down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => s_Down.Contains(KeyCode.Mouse0 + button);
         internal static void Press(KeyCode key) => s_Next.Add(key);
         internal static void EndFrame()
         {
@@ -94,7 +83,7 @@ namespace UnityEngine
         }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public class Display
     {
@@ -118,17 +107,15 @@ namespace UnityEngine
         }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-        public static bool isPlaying => true;
         public static NetworkReachability internetReachability =>
             Environment.GetEnvironmentVariable("OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void Quit() => Engine.Quit();
-        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 
     public static class SystemInfo
@@ -139,11 +126,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Out("log: " + message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Engine.Out("warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Engine.Out("error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Engine.LogException(e);
     }
 
@@ -190,10 +174,8 @@ namespace UnityEngine
         }
         static readonly JsonSerializerSettings s_Settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly(), Error = (s, e) => e.ErrorContext.Handled = true };
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, s_Settings);
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, s_Settings);
         public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, s_Settings);
         public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, s_Settings);
-        public static string ToJson(object obj, bool prettyPrint) => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_Settings);
     }
 
     public static class Resources
@@ -215,10 +197,6 @@ namespace UnityEngine
     }
 
     public class Sprite : Object { }
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
-    public class Material : Object { }
-    public class Font : Object { }
     public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
@@ -226,12 +204,9 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool playOnAwake { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip != null;
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
         public void UnPause() => isPlaying = clip != null;
@@ -241,38 +216,22 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Clamp01(float v) => Math.Clamp(v, 0f, 1f);
-        public static float Clamp(float v, float min, float max) => Math.Clamp(v, min, max);
-        public static int Clamp(int v, int min, int max) => Math.Clamp(v, min, max);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
-        public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
-        public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int f) => Math.Abs(f);
         public static float Min(float a, float b) => Math.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
         public static int Max(int a, int b) => Math.Max(a, b);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Sin(float f) => (float)Math.Sin(f);
-        public static float Cos(float f) => (float)Math.Cos(f);
         public static float Repeat(float t, float length) => t - (float)Math.Floor(t / length) * length;
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
-        public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
     }
 
     public static class Random
@@ -280,7 +239,6 @@ namespace UnityEngine
         static readonly System.Random s_Random = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : s_Random.Next(min, max);
         public static float Range(float min, float max) => min + (float)s_Random.NextDouble() * (max - min);
-        public static float value => (float)s_Random.NextDouble();
     }
 }
 

@@ -22,7 +22,6 @@ namespace PimDeWitte.UnityMainThreadDispatcher
             lock (s_Queue) s_Queue.Enqueue(action);
         }
 
-        public void Enqueue(IEnumerator action) => Enqueue(() => StartCoroutine(action));
 
         void Awake()
         {
