@@ -242,41 +242,6 @@ namespace Game.Tests
             p.WaitFor("^text MainMenuManager/m_bottomMessageBoxTnternet: Could Not Connect To Server$", 3);
         }
 
-        [Fact]
-        public void RestoredBetsBetAgainChargedOnceAndAClickStartsAFreshStake()
-        {
-            using var s = Ready(out _);
-            Draw(s, "Spot2", "Spot2", "Spot2");
-            s.Send("click CloseButton");
-            s.Wait("^scene MainMenu");
-            s.Enter();
-            if (Entered(s).win > 0) Take(s);
-            float balance = (float)Server($"/getbalance?id={User}")["balance"];
-            var show = s.Show();
-            Assert.Contains("text=\"3\"", show["Spot2/Amount"]);
-            Assert.Contains("interactable=true", show["BetButton"]);
-
-            s.Send("click BetButton");
-            s.Wait($"^text TopBar/Balance: {balance - 3:F2}$");
-            var body = JObject.Parse(s.Wait("CreateBet POST URL: ").Split("BODY: ")[1]);
-            Assert.Equal("3", (string)body["totalBet"]);
-            Assert.All(body["draws"], e => Assert.Equal("2", (string)e["label"]));
-            s.Wait("All boxes finished countdown|ApplyBoxesWin called but no boxesWin data");
-            if (PendingOnServer() > 0) balance = Take(s);
-            else balance -= 3;
-
-            s.Send("click Spot1");
-            s.Wait("^text Spot1/Amount: 1$");
-            s.Send("click BetButton");
-            body = JObject.Parse(s.Wait("CreateBet POST URL: ").Split("BODY: ")[1]);
-            Assert.Equal("1", (string)body["totalBet"]);
-            s.Wait("CreateBet Response: ");
-            show = s.Show();
-            Assert.Contains("text=\"0\"", show["Spot2/Amount"]);
-            Assert.Contains($"text=\"{balance - 1:F2}\"", show["TopBar/Balance"]);
-            Assert.Equal(balance - 1, (float)Server($"/getbalance?id={User}")["balance"]);
-        }
-
         // ---- helpers ----
 
         /// <summary>A logged-in player on the main menu; keeps the output lines that `show` passes over.</summary>

@@ -204,12 +204,14 @@ namespace Game.Tests
             p.Send("key Space");
             p.WaitFor(string.Format(CultureInfo.InvariantCulture, "^text PlayerData/m_Coins: {0:F2}$", balance - 9));
             p.WaitFor(string.Format(CultureInfo.InvariantCulture, "^text PlayerData/m_Coins: {0:F2}$", balance));
+            // Lets the balance refresh that follows Take land before Rebet takes the stake off it.
+            p.Send("wait 3");
             Assert.Contains("interactable=true", p.Show("Board/Bet0"));
 
             p.Send("click Rebet");
             p.WaitFor("^text UIManager/m_TotalBetPlaced: 10$");
             Assert.Equal("1", Text(p, "Board/Bet9/totalBetPlaced"));
-            Assert.Equal(balance - 10, Coins(p));
+            PlayerSession.Eventually(() => Coins(p) == balance - 10);
         }
 
         [Fact]

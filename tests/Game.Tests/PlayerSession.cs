@@ -34,6 +34,7 @@ namespace Game.Tests
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                RedirectStandardError = true,
                 UseShellExecute = false,
                 WorkingDirectory = Path.GetTempPath(),
             };
@@ -42,7 +43,9 @@ namespace Game.Tests
             foreach (var (key, value) in env) info.Environment[key] = value;
             m_Process = Process.Start(info);
             m_Process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (m_Lines) { m_Lines.Add(e.Data); Monitor.PulseAll(m_Lines); } };
+            m_Process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (m_Lines) m_Lines.Add("stderr: " + e.Data); };
             m_Process.BeginOutputReadLine();
+            m_Process.BeginErrorReadLine();
         }
 
         static string Configuration => AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
@@ -59,13 +62,24 @@ namespace Game.Tests
         {
             lock (s_ServerLock)
             {
-                if (s_Server != null || Listening()) return;
-                var info = new ProcessStartInfo("node", "server.js") { WorkingDirectory = Path.Combine(Root, "stubs/server"), UseShellExecute = false, RedirectStandardOutput = true };
+                if (s_Server is { HasExited: false } || Listening()) return;
+                // Its own stdin and output pipes: the server never touches the test run's terminal.
+                var info = new ProcessStartInfo("node", "server.js")
+                {
+                    WorkingDirectory = Path.Combine(Root, "stubs/server"),
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                };
                 info.Environment["SEED"] = "7";
                 s_Server = Process.Start(info);
                 s_Server.OutputDataReceived += (s, e) => { };
+                s_Server.ErrorDataReceived += (s, e) => { if (e.Data != null) Console.Error.WriteLine("server: " + e.Data); };
                 s_Server.BeginOutputReadLine();
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { s_Server.Kill(true); } catch { } };
+                s_Server.BeginErrorReadLine();
+                Process server = s_Server;
+                AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(true); } catch { } };
                 for (int i = 0; i < 100 && !Listening(); i++) Thread.Sleep(100);
             }
         }
@@ -118,6 +132,13 @@ namespace Game.Tests
             var lines = new List<string>();
             for (string l = WaitFor("^(show |shown$)"); l != "shown"; l = WaitFor("^(show |shown$)")) lines.Add(l);
             return lines;
+        }
+
+        /// <summary>Waits until the condition holds, for what the screen animates or fetches.</summary>
+        public static void Eventually(Func<bool> condition, double seconds = 10)
+        {
+            for (DateTime end = DateTime.UtcNow.AddSeconds(seconds); !condition(); Thread.Sleep(200))
+                if (DateTime.UtcNow > end) throw new TimeoutException($"condition not met in {seconds} s");
         }
 
         public JObject Prefs => JObject.Parse(File.ReadAllText(PrefsFile));

@@ -46,7 +46,7 @@ namespace Game.Tests
             p.Send("click Chip1");
             p.WaitFor($@"^text PlayerData/Balance: {coins - 1}\.00$");
             p.WaitFor("^text TotalBet: 1$");
-            Assert.Matches("sprite=m_DisplayBetGlow[12] ", p.Show("Chips/Chip1000"));
+            PlayerSession.Eventually(() => Regex.IsMatch(p.Show("Chips/Chip1000"), "sprite=m_DisplayBetGlow[12] "), 3);
 
             p.Send("hold Chip5 1");
             p.WaitFor("^text TotalBet: 3$", 3);

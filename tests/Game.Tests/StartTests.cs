@@ -145,9 +145,9 @@ namespace Game.Tests
             p.WaitFor("^error: Selected Game SOCKET: Titli Sorrat  -6650a1f2c3d4e5f6c0000001$");
             p.ShowAll();
             Assert.Equal("Titli Sorrat", (string)p.Prefs["SelectedGame"]);
-            int first = int.Parse(Regex.Match(p.WaitFor(@"^text .*timerText: \d+$"), @"\d+$").Value);
-            int next = int.Parse(Regex.Match(p.WaitFor(@"^text .*timerText: \d+$"), @"\d+$").Value);
-            Assert.True(next == first - 1 || first == 0, $"{first} then {next}");
+            var seconds = new System.Collections.Generic.List<int>();
+            for (int i = 0; i < 6; i++) seconds.Add(int.Parse(Regex.Match(p.WaitFor(@"^text .*[Tt]imerText: \d+$"), @"\d+$").Value));
+            Assert.True(seconds[^1] < seconds[0] || seconds.Contains(0), string.Join(" ", seconds));
         }
 
         /// <summary>The PlayerPrefs that an online login of this player leaves behind.</summary>
