@@ -79,7 +79,8 @@ namespace Game.Tests
                 s_Server.BeginOutputReadLine();
                 s_Server.BeginErrorReadLine();
                 Process server = s_Server;
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(true); } catch { } };
+                // A plain kill: a tree kill stops the process first and can leave it stopped on the port.
+                AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch { } };
                 for (int i = 0; i < 100 && !Listening(); i++) Thread.Sleep(100);
             }
         }
