@@ -36,10 +36,7 @@ namespace Game.Tests
         PlayerSession Enter()
         {
             var p = new PlayerSession();
-            // As LogIn, once the login screen's Start has hooked its button (its first message).
-            p.WaitFor("^text UserLoginManager/messageText: Please Now Login$");
-            p.Send($"type exeUsernameInput {m_Id}", $"type exePasswordInput {m_Password}", "click loginButton");
-            p.WaitFor("^scene MainMenu$");
+            p.LogIn(m_Id, m_Password);
             p.Send("click " + m_Game.Replace(" ", ""));
             p.WaitFor("^scene " + m_Game + "$");
             p.WaitFor("^text UIManager/m_BottomMessageBox: Please Bet to Start Game"); // its Start has run
@@ -73,15 +70,6 @@ namespace Game.Tests
 
         static float Coins(PlayerSession p) => float.Parse(Text(p, "PlayerData/m_Coins"), CultureInfo.InvariantCulture);
 
-        /// <summary>The `show` lines of one snapshot of the screen.</summary>
-        static List<string> ShowAll(PlayerSession p)
-        {
-            p.Send("show", "click -");
-            var lines = new List<string>();
-            for (string l; !(l = p.WaitFor("^(show |warning: no active object -$)")).StartsWith("warning");) lines.Add(l);
-            return lines;
-        }
-
         static string[] Clicks(string name, int times) => Enumerable.Repeat("click " + name, times).ToArray();
 
         static string[] AllNumbers() => Enumerable.Range(0, 10).Select(i => "click Bet" + i).ToArray();
@@ -90,12 +78,12 @@ namespace Game.Tests
         public void EnteringShowsBalanceHistoryAndSocketTimerAndLiftsCover()
         {
             using var p = Enter();
-            List<string> entered = ShowAll(p); // the cover is up until a tick has reached the timer text
+            List<string> entered = p.ShowAll(); // the cover is up until a tick has reached the timer text
             Assert.Equal(entered.Contains("show UIManager/m_TimerText text=\"\""), entered.Any(l => l.StartsWith("show ApiHandler/m_NoTouchObject")));
             int first = Number(p.WaitFor(Timer + @"\d+$"));
             int next = Number(p.WaitFor(Timer + @"\d+$"));
             Assert.Equal(first == 0 ? 59 : first - 1, next);
-            List<string> screen = ShowAll(p);
+            List<string> screen = p.ShowAll();
             Assert.DoesNotContain(screen, l => l.StartsWith("show ApiHandler/m_NoTouchObject"));
             Assert.True(p.Saw(@"^text PlayerData/m_Coins: \d+\.00$"));
             Assert.Equal(10, screen.Count(l => Regex.IsMatch(l, @"^show History/HistoryItem\(Clone\)/m_HistoryResult text=""\d""$")));
@@ -172,7 +160,7 @@ namespace Game.Tests
             p.WaitFor(Accepted);
             p.WaitFor(Timer + "59$", 70);
             int win = Number(p.WaitFor("WIN-AMOUNT = "));
-            List<string> screen = ShowAll(p);
+            List<string> screen = p.ShowAll();
             Assert.Contains($"show UIManager/m_TotalWinAmount text=\"{win}\"", screen);
             if (win > 0)
             {
@@ -197,7 +185,7 @@ namespace Game.Tests
             p.WaitFor(Accepted);
             p.WaitFor(Timer + "59$", 70);
             p.WaitFor("^text UIManager/m_TotalWinAmount: 10$");
-            List<string> screen = ShowAll(p);
+            List<string> screen = p.ShowAll();
             Assert.Contains(screen, l => l.StartsWith("show UIManager/TakeGlow"));
             Assert.Contains("interactable=true", screen.First(l => l.StartsWith("show Take ")));
 
@@ -248,7 +236,7 @@ namespace Game.Tests
             p.WaitFor("^text Board/Bet2/totalBetPlaced: 4$");
             p.WaitFor("^text UIManager/m_TotalBetPlaced: 4$");
             Assert.Contains("interactable=false", p.Show("Board/Bet2"));
-            Assert.Contains(Enumerable.Range(0, 5).Select(_ => { p.Send("wait 0.1"); return ShowAll(p); }).ToList(),
+            Assert.Contains(Enumerable.Range(0, 5).Select(_ => { p.Send("wait 0.1"); return p.ShowAll(); }).ToList(),
                 screen => screen.Any(l => l.StartsWith("show UIManager/RedPin")));
         }
 

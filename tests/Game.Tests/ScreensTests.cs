@@ -138,7 +138,7 @@ namespace Game.Tests
 
             // Start lights Take at once; a stop right after puts its default sprite back.
             p.Send("click StartTakeGlow", "click StopTakeGlow");
-            Assert.Equal("TakeDefault", Sprite(ShowAll(p).Single(l => l.StartsWith("show UIManager_Test/Take "))));
+            Assert.Equal("TakeDefault", Sprite(p.ShowAll().Single(l => l.StartsWith("show UIManager_Test/Take "))));
 
             p.Send("click StartTakeGlow", "click Stop7UpGlow");
             glows = Samples(p);
@@ -147,7 +147,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "7DownDefault", "7DownGlow" }, glows["7Down"]);
 
             p.Send("click Theme1");
-            List<string> shown = ShowAll(p);
+            List<string> shown = p.ShowAll();
             Assert.Equal(new[] { "show ThemesChangerForTest/Theme1/Selected" }, shown.Where(l => l.Contains("/Selected")).Select(l => l.Split(' ')[0] + " " + l.Split(' ')[1]));
             var keys = shown.Where(l => l.StartsWith("show KeyboardManager/keyImages_")).Select(Sprite).ToList();
             Assert.Equal(4, keys.Count);
@@ -161,12 +161,12 @@ namespace Game.Tests
         public void MainMenuLocationPanelAnimatesButtonGlowsAndBottomTextCycles()
         {
             using var p = new PlayerSession("Login");
-            LogIn(p);
+            p.LogIn("10000006", "pass1006");
             p.Send("wait 0.5");
             // The first menu visit shows the location panel while the browser checks the location.
-            List<string> a = ShowAll(p);
+            List<string> a = p.ShowAll();
             p.Send("wait 0.35");
-            List<string> b = ShowAll(p);
+            List<string> b = p.ShowAll();
             Assert.Single(Lit(a));
             Assert.Single(Lit(b));
             Assert.NotEqual(Lit(a), Lit(b));
@@ -174,10 +174,10 @@ namespace Game.Tests
             Assert.DoesNotContain(a, l => l.StartsWith("show ButtonHighlight/glows_"));
 
             p.Send("click buttons_1");
-            List<string> c = ShowAll(p);
+            List<string> c = p.ShowAll();
             Assert.Equal(new[] { "glows_1" }, c.Where(l => l.StartsWith("show ButtonHighlight/glows_")).Select(l => l.Split('/', ' ')[2]));
             p.Send("wait 0.3");
-            Assert.DoesNotContain(ShowAll(p), l => l.StartsWith("show ButtonHighlight/glows_"));
+            Assert.DoesNotContain(p.ShowAll(), l => l.StartsWith("show ButtonHighlight/glows_"));
 
             var colours = new[] { a, b, c }.Select(s => Colour(s.Single(l => l.StartsWith("show AnimateBottomText/bottomText ")))).ToList();
             Assert.True(colours.Distinct().Count() >= 2, string.Join(",", colours));
@@ -186,14 +186,6 @@ namespace Game.Tests
         }
 
         // ---- helpers ----
-
-        /// <summary>Logs in as this area's player once the login screen has run its Start (its button listeners).</summary>
-        internal static void LogIn(PlayerSession p)
-        {
-            p.WaitFor("^scene Login");
-            p.Send("wait 0.3", "type exeUsernameInput 10000006", "type exePasswordInput pass1006", "click loginButton");
-            p.WaitFor("^scene MainMenu");
-        }
 
         static int Pid(string line) => int.Parse(line.Split(' ').Last());
 
@@ -219,15 +211,6 @@ namespace Game.Tests
         static HttpRequestMessage Post(string path, JObject body) =>
             new HttpRequestMessage(HttpMethod.Post, path) { Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json") };
 
-        /// <summary>Runs show and returns its lines, through the EventSystem that each scene makes last.</summary>
-        static List<string> ShowAll(PlayerSession p)
-        {
-            p.Send("show");
-            var lines = new List<string>();
-            do lines.Add(p.WaitFor("^show ")); while (!lines[^1].StartsWith("show EventSystem"));
-            return lines;
-        }
-
         /// <summary>The sprites each glow image of UIManager_Test shows in five looks, 0.3 s apart.</summary>
         static Dictionary<string, string[]> Samples(PlayerSession p)
         {
@@ -235,7 +218,7 @@ namespace Game.Tests
             for (int i = 0; i < 5; i++)
             {
                 if (i > 0) p.Send("wait 0.3");
-                foreach (string line in ShowAll(p))
+                foreach (string line in p.ShowAll())
                     foreach (var kv in seen)
                         if (line.StartsWith("show UIManager_Test/" + kv.Key + " ")) kv.Value.Add(Sprite(line));
             }
@@ -266,7 +249,7 @@ namespace Game.Tests
             idle.WaitFor("^scene Login");
             var clock = Stopwatch.StartNew();
             idle.Send("wait 15", "key Space");
-            ScreensTests.LogIn(menu);
+            menu.LogIn("10000006", "pass1006");
             // 180 s of no input after the key at 15 s.
             idle.WaitFor("^scene Login", 230);
             Assert.InRange(clock.Elapsed.TotalSeconds, 192, 205);

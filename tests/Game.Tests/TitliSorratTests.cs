@@ -41,10 +41,7 @@ namespace Game.Tests
         static PlayerSession Enter(int minLeft = 0)
         {
             var p = new PlayerSession();
-            // As PlayerSession.LogIn, but only once UserLoginManager.Start has wired the login button.
-            p.WaitFor("^text UserLoginManager/messageText: Please Now Login$");
-            p.Send("type exeUsernameInput 10000007", "type exePasswordInput pass1007", "click loginButton");
-            p.WaitFor("^scene MainMenu$");
+            p.LogIn("10000007", "pass1007");
             for (int i = 0; i < 70 && ServerBets().Count > 0; i++) Thread.Sleep(1000);
             s_Http.PostAsync("take", new StringContent($"{{\"id\":\"{UserId}\",\"gameId\":\"{GameId}\"}}", Encoding.UTF8, "application/json")).Wait();
             while (ServerLeft() < minLeft) Thread.Sleep(500);

@@ -350,12 +350,16 @@ namespace UnityEngine
             for (int i = 0; i < created.Count; i++)
             {
                 Component c = created[i];
-                if (c.m_Destroyed || c.GetType().Assembly == typeof(Engine).Assembly) continue;
-                foreach (FieldInfo f in SerializedFields(c.GetType()))
-                    if (f.GetValue(c) is var v && (v == null || v is Array) && !s_LeaveUnset.Contains((c, f.Name)))
-                        f.SetValue(c, FillValue(f.FieldType, f.Name, c.gameObject, v, created, 0));
+                if (!c.m_Destroyed && c.GetType().Assembly != typeof(Engine).Assembly) FillFields(c, c.gameObject, created, 0);
             }
             s_LeaveUnset.Clear();
+        }
+
+        static void FillFields(object target, GameObject owner, List<Component> created, int depth)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+                if (f.GetValue(target) is var v && (v == null || v is Array) && !s_LeaveUnset.Contains((target, f.Name)))
+                    f.SetValue(target, FillValue(f.FieldType, f.Name, owner, v, created, depth));
         }
 
         static object FillValue(Type type, string name, GameObject owner, object current, List<Component> created, int depth)
@@ -390,9 +394,7 @@ namespace UnityEngine
             if (type.IsClass && type.IsSerializable && depth < 4 && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
             {
                 object o = Activator.CreateInstance(type);
-                foreach (FieldInfo f in SerializedFields(type))
-                    if (f.GetValue(o) is var v && (v == null || v is Array))
-                        f.SetValue(o, FillValue(f.FieldType, f.Name, owner, v, created, depth + 1));
+                FillFields(o, owner, created, depth + 1);
                 return o;
             }
             return null;
