@@ -61,7 +61,8 @@ static partial class Program
         Add<NetworkConnectivity>("NetworkConnectivity");
 
         SocketUIBinder binder = Add<SocketUIBinder>("SocketUIBinder");
-        binder.timerText = ui.m_TimerText;
+        // SocketTimer's own countdown text, apart from UIManager's, which ApiHandler drives and freezes.
+        binder.timerText = Add<TextMeshProUGUI>("SocketTimerText");
         binder.apiHandlerTitliSorat = api;
         PlayerHost.LeaveUnset(binder, "apiHandlerTarget", "apiHandlerRoulette", "apiHandlerTripleChance", "apiHandlerFunAB",
             "apiHandlerBingo", "apiHandlerJokerBonus", "apiHandlerGiantJackpot");

@@ -195,8 +195,8 @@ namespace Bingo
                 UIManager.Instance.GlowTake(false);
                 UIManager.Instance.GlowBig(false);
                 UIManager.Instance.GlowSmall(false);
+                UIManager.Instance.SetButtonInteractable(true);
             }
-            UIManager.Instance.SetButtonInteractable(true);
             SetBackSprite();
         }
         private void UpdatePressCountText()

@@ -551,6 +551,7 @@ namespace GiantJackPot
                     UIManager.Instance.isWinAnimCompleted = true;
                     UIManager.Instance.SetTotalWinAmountValue();
                     UIManager.Instance.isBetAccepted = false;
+                    GetHistory(gameId);
                 }
 
 

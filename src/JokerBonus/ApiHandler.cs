@@ -460,6 +460,7 @@ namespace JokerBonus
                     UIManager.Instance.isWinAnimCompleted = true;
                     UIManager.Instance.SetTotalWinAmountValue();
                     UIManager.Instance.isBetAccepted = false;
+                    GetHistory(gameId);
                 }
 
                 // The previous-win check in UIManager runs only on the first successful win amount

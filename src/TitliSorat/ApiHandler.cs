@@ -417,8 +417,8 @@ namespace TitliSorat
 
                 if (!internetAvailable || timeSinceLastSocketUpdate > socketUpdateTimeout)
                 {
-                    // No Internet or Socket has silent
-                    if (!isUsingLocalTimer)
+                    // No Internet or Socket has silent; a frozen round stays stopped until Take
+                    if (!isUsingLocalTimer && !isTimerFrozen)
                     {
                         Debug.Log("⚠️ No Internet or socket updates. Switching to Local Timer!");
                         StartLocalTimer(currentTime);

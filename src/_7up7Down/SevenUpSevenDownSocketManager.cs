@@ -130,23 +130,29 @@ namespace _7up7Down
                     return;
                 }
                 int totalSeconds = (int)timeSpan.TotalSeconds;
+                // An untaken win holds the round until Take: no tick reopens betting or shows the
+                // game-over popup meanwhile, and the first betting tick after Take opens betting.
+                bool frozen = ApiHandler.Instance.isTimerFrozen;
 
                 if (data.type == "bet")
                 {
                     // ApiHandler opens the bet buttons on its previous-bet reply only if a tick
                     // has already allowed betting; when the reply came first, the first betting
                     // tick after entering opens them (not in the last 2 s, when betting closes).
-                    if (!UIManager.Instance.socketBetAllowed && totalSeconds > 2)
+                    if (!UIManager.Instance.socketBetAllowed && totalSeconds > 2 && !frozen)
                     {
                         UIManager.Instance.SetButtonInteractable(true);
                     }
-                    UIManager.Instance.socketBetAllowed = true;
+                    UIManager.Instance.socketBetAllowed = !frozen;
                     ApiHandler.Instance.ProcessSocketTimer(totalSeconds);
                 }
                 else if (data.type == "result")
                 {
                     UIManager.Instance.socketBetAllowed = false;
-                    UIManager.Instance.UpdateGameOverTimer(totalSeconds);
+                    if (!frozen)
+                    {
+                        UIManager.Instance.UpdateGameOverTimer(totalSeconds);
+                    }
                 }
             }
             catch (Exception e)

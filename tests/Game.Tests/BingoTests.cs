@@ -202,7 +202,10 @@ namespace Game.Tests
                 Assert.Equal(hearts = lost ? hearts - 1 : Math.Min(hearts + 1, 5), (int)s.P.Prefs["CurrentWinCount"]);
                 if (lost) Assert.Contains("interactable=false", show["TakeButton"]);
                 s.Send("wait 1.1");
-                Assert.Contains("sprite=CardBack", s.Show()["CardReveal/Card"]);
+                var reset = s.Show();
+                Assert.Contains("sprite=CardBack", reset["CardReveal/Card"]);
+                // Betting reopens after a loss; a win stays pending, with betting shut, until Take.
+                Assert.All(new[] { "BetButton", "Spot1" }, k => Assert.Equal(lost, reset[k].Contains("interactable=true")));
             }
             Assert.True(lost);
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -160,7 +161,11 @@ namespace Game.Tests
             p.WaitFor(Accepted);
             p.WaitFor(Timer + "59$", 70);
             int win = Number(p.WaitFor("WIN-AMOUNT = "));
+            // The strip is reloaded from /lastresults once the round is settled: its newest entry is this round's draw.
+            var draws = JObject.Parse(p.WaitFor("Game History Response: ").Split("Response: ", 2)[1])["data"].Select(d => (string)d["drawno"]);
             List<string> screen = p.ShowAll();
+            Assert.Equal(draws, screen.Select(l => Regex.Match(l, @"^show History/HistoryItem\(Clone\)/m_HistoryResult text=""(\d)""$"))
+                .Where(m => m.Success).Select(m => m.Groups[1].Value));
             Assert.Contains($"show UIManager/m_TotalWinAmount text=\"{win}\"", screen);
             if (win > 0)
             {

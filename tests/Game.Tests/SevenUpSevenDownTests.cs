@@ -185,14 +185,18 @@ namespace Game.Tests
             p.WaitFor($"^text BottomMessage: {Regex.Escape(BetAgain)}$", 15);
             p.WaitFor("^text Timer: 00$", 70);
             p.WaitFor("^text BottomMessage: Please Take the Winning Points.$", 2);
-            p.WaitFor($"^text BottomMessage: {Regex.Escape(BetAgain)}$", 15);
-            p.Send("wait 2.5");
-            Assert.Contains("text=\"00\"", p.Show("Timer"));
+            // Through the result phase and into the next betting: the message and the locks stay.
+            Assert.ThrowsAny<TimeoutException>(() => p.WaitFor("^text BottomMessage: ", 13));
+            var frozen = p.ShowAll();
+            Assert.Contains("text=\"00\"", Shown(frozen, "Timer"));
+            Assert.DoesNotContain(frozen, l => l.StartsWith("show Chips/") && l.Contains("interactable=true"));
 
             int before = Balance(p);
             p.Send("click Take");
-            p.WaitFor("^text Timer: [1-5]\\d$", 3);
-            p.WaitFor("^text WinAmount: 0$", 5);
+            // The timer runs again and the win counts down to 0, in either order.
+            bool timerFirst = p.WaitFor("^text (Timer: [1-5]\\d|WinAmount: 0)$", 5).Contains("Timer");
+            p.WaitFor(timerFirst ? "^text WinAmount: 0$" : "^text Timer: [1-5]\\d$", 5);
+            Assert.Contains("interactable=true", p.Show("Chips/Chip50")); // the round goes on
             Assert.Equal(before + Win, Balance(p));
         }
 

@@ -130,6 +130,8 @@ namespace Game.Tests
             p.Send(command, "wait 0.1");
             Assert.DoesNotContain(p.ShowAll(), l => Regex.IsMatch(l, "^show (SocketIOManager|DeviceCheck|UnityMainThreadDispatcher)$"));
             p.WaitFor("^scene Login$");
+            // The kept SocketTimer keeps its socket: the Login scene's duplicate opens none.
+            Assert.ThrowsAny<TimeoutException>(() => p.WaitFor("^log: Socket Successfully connected", 3));
             Assert.True(p.Saw("^log: Logout request successful$"));
             p.ShowAll();
             Assert.Null(p.Prefs["UserId"]);

@@ -281,6 +281,9 @@ namespace Game.Tests
             Assert.False(Interactable(d, "Board/Bet1"));
             Assert.Equal(50, PendingWin());
             Assert.ThrowsAny<TimeoutException>(() => p.WaitFor(@"^log: Current Time \d+$", 2)); // the round clock stands
+            string frozen = Text(Dump(p), "UIManager/m_TimerText");
+            p.Send("wait 3");
+            Assert.Equal(frozen, Text(Dump(p), "UIManager/m_TimerText")); // and so does its text
 
             p.Send("key Space");
             p.WaitFor(@"^text UIManager/m_BottomMessageBox: You can either make a Bet or Press BETOK Button\.$");

@@ -449,6 +449,14 @@ namespace UnityEngine
             s_OnFrame?.Invoke(Time.deltaTime);
             foreach (MonoBehaviour mb in s_Behaviours.ToList())
                 if (mb.m_Started && !mb.m_Destroyed && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
+            DestroyDue();
+            SceneManagement.SceneManager.LoadPending();
+            DestroyDue(); // what a new scene destroyed in its Awake is gone before any Start, as in Unity
+            Input.EndFrame();
+        }
+
+        static void DestroyDue()
+        {
             List<(Object obj, float at)> due;
             lock (s_DestroyQueue)
             {
@@ -456,8 +464,6 @@ namespace UnityEngine
                 s_DestroyQueue.RemoveAll(d => d.at <= Time.time);
             }
             foreach (var d in due) DestroyNow(d.obj);
-            SceneManagement.SceneManager.LoadPending();
-            Input.EndFrame();
         }
 
         internal static void Quit()
