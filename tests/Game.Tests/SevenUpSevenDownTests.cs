@@ -43,10 +43,12 @@ namespace Game.Tests
             using var p = Enter(settle: false);
             int coins = Int(p.WaitFor(@"^text PlayerData/Balance: \d+\.00$"));
             WaitBetting(p, 25);
+            // The amount glow starts when the game-over popup closes, or else at the first chip click.
+            bool afterPopup = Regex.IsMatch(p.Show("Chips/Chip1000"), "sprite=m_DisplayBetGlow[12] ");
             p.Send("click Chip1");
             p.WaitFor($@"^text PlayerData/Balance: {coins - 1}\.00$");
             p.WaitFor("^text TotalBet: 1$");
-            PlayerSession.Eventually(() => Regex.IsMatch(p.Show("Chips/Chip1000"), "sprite=m_DisplayBetGlow[12] "), 3);
+            if (!afterPopup) PlayerSession.Eventually(() => Regex.IsMatch(p.Show("Chips/Chip1000"), "sprite=m_DisplayBetGlow[12] "), 3);
 
             p.Send("hold Chip5 1");
             p.WaitFor("^text TotalBet: 3$", 3);
