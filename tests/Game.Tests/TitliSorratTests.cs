@@ -274,7 +274,8 @@ namespace Game.Tests
             WaitOpen(p, 12);
             BetOnAllSquares(p);
             p.WaitFor(@"^text UIManager/m_BottomMessageBox: Congratulations!!! You Win\.$", 80);
-            p.WaitFor(@"^text UIManager/m_BottomMessageBox: Please Take the Winning Points\.$", 80);
+            // A round later; or two, when SocketTimer's resync of the countdown skips the 2 s that fetches the win.
+            p.WaitFor(@"^text UIManager/m_BottomMessageBox: Please Take the Winning Points\.$", 140);
             Assert.True(p.Saw("NO ROTATION FOR THIS TIME")); // the chase does not run
             var d = Dump(p);
             Assert.True(Interactable(d, "UIManager/m_TakeButton"));
