@@ -44,11 +44,12 @@ namespace Game.Tests
             int coins = Int(p.WaitFor(@"^text PlayerData/Balance: \d+\.00$"));
             WaitBetting(p, 25);
             // The amount glow starts when the game-over popup closes, or else at the first chip click.
-            bool afterPopup = Regex.IsMatch(p.Show("Chips/Chip1000"), "sprite=m_DisplayBetGlow[12] ");
+            bool Glowing() => Regex.IsMatch(p.Show("Chips/Chip1000"), "sprite=m_DisplayBetGlow[12] ");
+            bool afterPopup = Glowing();
             p.Send("click Chip1");
             p.WaitFor($@"^text PlayerData/Balance: {coins - 1}\.00$");
             p.WaitFor("^text TotalBet: 1$");
-            if (!afterPopup) PlayerSession.Eventually(() => Regex.IsMatch(p.Show("Chips/Chip1000"), "sprite=m_DisplayBetGlow[12] "), 3);
+            if (!afterPopup) PlayerSession.Eventually(Glowing, 3);
 
             p.Send("hold Chip5 1");
             p.WaitFor("^text TotalBet: 3$", 3);
