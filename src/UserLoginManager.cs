@@ -86,6 +86,7 @@ public class UserLoginManager : MonoBehaviour
 
     private string m_Balance = "/getbalance";
     private string m_Login = "/login";
+    private Coroutine m_Logout;
 
     private void Awake()
     {
@@ -127,7 +128,7 @@ public class UserLoginManager : MonoBehaviour
             m_ContactUs.onClick.AddListener(() =>
             {
                 m_ContactUsClicked.SetActive(true);
-                m_ContactUsUnClicked.SetActive(true);
+                m_ContactUsUnClicked.SetActive(false);
                 m_ContactUsPanel.SetActive(true);
             });
 
@@ -183,7 +184,7 @@ public class UserLoginManager : MonoBehaviour
         else
         {
             Debug.LogError("No device mismatch detected, proceeding with logout if needed.");
-            StartCoroutine(HandleLogout());
+            m_Logout = StartCoroutine(HandleLogout());
         }
         if (isExe)
         {
@@ -452,6 +453,7 @@ public class UserLoginManager : MonoBehaviour
     private IEnumerator LoginRequest(string username, string password)
     {
         StartImage.sprite = StartSprite; // Change start button sprite
+        yield return m_Logout; // A startup logout still pending clears PlayerPrefs before this login saves them
 
 
         string DeviceId = SystemInfo.deviceUniqueIdentifier;
@@ -464,16 +466,16 @@ public class UserLoginManager : MonoBehaviour
         Debug.LogError("Login Request Id: " + data.id);
 
         string url = m_BaseUrl + m_Login;
-        UnityWebRequest request = new UnityWebRequest(url, "POST");
+        using UnityWebRequest request = new UnityWebRequest(url, "POST");
         byte[] jsonToSend = System.Text.Encoding.UTF8.GetBytes(jsonData);
         request.uploadHandler = new UploadHandlerRaw(jsonToSend);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");
 
         yield return request.SendWebRequest();
-        LoginResponse loginResponse = JsonUtility.FromJson<LoginResponse>(request.downloadHandler.text);
         if (request.result == UnityWebRequest.Result.Success)
         {
+            LoginResponse loginResponse = JsonUtility.FromJson<LoginResponse>(request.downloadHandler.text);
             JObject responseJson = JObject.Parse(request.downloadHandler.text);
             if (responseJson["success"]?.Value<bool>() == true)
             {
@@ -483,7 +485,7 @@ public class UserLoginManager : MonoBehaviour
                 PlayerPrefs.SetString("UserId", userId);
 
                 PlayerPrefs.SetString("AdminId", adminId);
-                PlayerPrefs.SetString("Password", password);
+                PlayerPrefs.DeleteKey("Password");
                 PlayerPrefs.SetString("Username", transformedUsername);
 
 
@@ -562,7 +564,7 @@ public class UserLoginManager : MonoBehaviour
         if (!string.IsNullOrEmpty(userId))
         {
             string url = m_BaseUrl + "/logout?id=" + userId;
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)
@@ -600,7 +602,7 @@ public class UserLoginManager : MonoBehaviour
     public IEnumerator GetBalance(string userId)
     {
         string url = m_BaseUrl + m_Balance + "?id=" + userId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)

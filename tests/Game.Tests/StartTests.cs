@@ -25,6 +25,7 @@ namespace Game.Tests
             p.WaitFor(@"^text MainMenuManager/UserName: SELSAVIO10000002$");
             p.WaitFor(@"^text MainMenuManager/UserBalance: 3000\.00$");
             Assert.Equal("6650a1f2c3d4e5f6c0000004", (string)p.Prefs["Game_Joker Bonus_Id"]);
+            Assert.Null(p.Prefs["Password"]);
         }
 
         [Fact]
