@@ -33,8 +33,8 @@ public class LoginManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Holds the browser started by the last successful login, so that process is the one killed
-    /// later. It is null when nothing is tracked.
+    /// Holds the browser started by the last successful login; a later login closes it before
+    /// starting its own. It is null when nothing is tracked.
     /// </summary>
     Process chromeProcess;
 
@@ -115,6 +115,7 @@ public class LoginManager : MonoBehaviour
 
                 string tempProfile = Path.Combine(Path.GetTempPath(), "chrome_unity_temp");
 
+                KillChrome();
                 // The quotes around the profile path and the URL keep spaces from splitting them
                 // into separate arguments.
                 chromeProcess = Process.Start(
@@ -123,7 +124,7 @@ public class LoginManager : MonoBehaviour
                 );
 
                 // The browser is closed after about five seconds, whatever the page is doing.
-                StartCoroutine(CloseChrome());
+                StartCoroutine(CloseChrome(chromeProcess));
             }
             else
             {
@@ -132,7 +133,7 @@ public class LoginManager : MonoBehaviour
         }
     }
 
-    IEnumerator CloseChrome()
+    IEnumerator CloseChrome(Process process)
     {
         // Counts whole seconds, logging 5, 4, 3, 2, 1, so the kill comes about 5 s after the
         // browser opens.
@@ -147,7 +148,8 @@ public class LoginManager : MonoBehaviour
 
         UnityEngine.Debug.Log("Timer finished → Closing only our Chrome window");
 
-        KillChrome();
+        // A later login has already closed this browser and tracks its own.
+        if (process == chromeProcess) KillChrome();
     }
 
     private void KillChrome()
@@ -164,7 +166,7 @@ public class LoginManager : MonoBehaviour
                     Arguments = $"/PID {chromeProcess.Id} /T /F",
                     CreateNoWindow = true,
                     UseShellExecute = false
-                });
+                })?.Dispose();
 
                 UnityEngine.Debug.Log("Killed Chrome process PID: " + chromeProcess.Id);
             }
@@ -174,6 +176,7 @@ public class LoginManager : MonoBehaviour
             }
 
             // Cleared even when taskkill threw, so later calls only log.
+            chromeProcess.Dispose();
             chromeProcess = null;
         }
         else

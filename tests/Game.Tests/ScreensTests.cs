@@ -45,8 +45,13 @@ namespace Game.Tests
                 p.WaitFor("^scene Login");
                 p.Send("click BrowserLogin");
                 p.WaitFor("^log: Time left: 5$");
+                // A second login within the five seconds closes the first browser before opening its own.
+                p.Send("click BrowserLogin");
+                int first = Pid(p.WaitFor(@"^log: Killed Chrome process PID: \d+$"));
+                p.WaitFor("^log: Time left: 5$");
                 p.Send("quit");
                 Assert.True(Ended(Pid(p.WaitFor(@"^log: Killed Chrome process PID: \d+$"))));
+                Assert.True(Ended(first));
             }
 
             // The fixed account logged in from another device: the server refuses this one.
