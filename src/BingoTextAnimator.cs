@@ -28,7 +28,7 @@ public class BingoTextAnimator : MonoBehaviour
 
         /// <summary>
         /// One cycle is five steps at 0.5 s, three fades at 0.5 s and a 0.3 s reset, about 4.3 s by
-        /// default, repeating forever.
+        /// default, repeating until this object is destroyed.
         /// </summary>
         public void PlayBingoLoop()
         {
@@ -53,7 +53,7 @@ public class BingoTextAnimator : MonoBehaviour
             // Empty text hides the word for resetDelay before "B" appears again.
             seq.AppendCallback(() => bingoText.text = "");
             seq.AppendInterval(resetDelay);
-            seq.SetLoops(-1);
+            seq.SetLoops(-1).SetLink(gameObject);
         }
 
         /// <summary>
@@ -70,6 +70,6 @@ public class BingoTextAnimator : MonoBehaviour
             spriteSeq.AppendCallback(() => butterflyImage.sprite = sprite2);
             spriteSeq.AppendInterval(spriteSwapDuration);
             
-            spriteSeq.SetLoops(-1); // Loop infinitely
+            spriteSeq.SetLoops(-1).SetLink(gameObject); // Loop infinitely, until this object is destroyed
         }
     }

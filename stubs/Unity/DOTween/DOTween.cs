@@ -18,6 +18,7 @@ namespace DG.Tweening
         internal LoopType m_LoopType;
         internal Ease m_Ease = Ease.OutQuad;
         internal Action m_OnComplete;
+        internal GameObject m_Link;
         internal bool m_Killed, m_Started, m_Nested;
         public void Kill(bool complete = false)
         {
@@ -45,7 +46,7 @@ namespace DG.Tweening
         internal bool Advance(float dt)
         {
             if (m_Killed) return false;
-            if (m_Target is UnityEngine.Object o && o == null) { m_Killed = true; return false; }
+            if (m_Target is UnityEngine.Object o && o == null || m_Link is not null && m_Link == null) { m_Killed = true; return false; }
             if (!m_Started) { m_Started = true; Begin(); }
             m_Time += dt;
             while (m_Time >= m_Duration)
@@ -167,6 +168,7 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.m_Loops = loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.m_Loops = loops; t.m_LoopType = loopType; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_OnComplete = () => action(); return t; }
+        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween { t.m_Link = gameObject; return t; }
     }
 
     public static class ShortcutExtensions
