@@ -64,15 +64,17 @@ public class LocationManager : MonoBehaviour
             maxWait--;
         }
 
-        if (maxWait <= 0)
+        if (Input.location.status == LocationServiceStatus.Initializing)
         {
             UpdateStatus("ERROR: Location service timed out.");
+            Input.location.Stop();
             yield break;
         }
 
         if (Input.location.status == LocationServiceStatus.Failed)
         {
             UpdateStatus("ERROR: Unable to get location.");
+            Input.location.Stop();
             yield break;
         }
 
@@ -91,7 +93,7 @@ public class LocationManager : MonoBehaviour
             "[Saved to PlayerPrefs]"
         );
 
-        // The service is stopped only after a fix has been read and saved.
+        // The service is stopped once a fix has been read and saved, as on a timeout or failure.
         Input.location.Stop();
     }
 

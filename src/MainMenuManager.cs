@@ -225,7 +225,7 @@ public class MainMenuManager : MonoBehaviour
     {
         // An empty UserId still sends the request, as "?id=" with no value.
         string url = m_BaseUrl + m_Balance + "?id=" + userId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
         if (request.result == UnityWebRequest.Result.Success)
         {
@@ -441,7 +441,7 @@ public class MainMenuManager : MonoBehaviour
     {
         // Snaps alpha back to fully opaque before killing tweens, so a stopped fade never leaves
         // the image half transparent.
-        DOTweenModuleUI.DOFade(CheckAuth, 1f, 0f);
+        CheckAuth.color = new Color(CheckAuth.color.r, CheckAuth.color.g, CheckAuth.color.b, 1f);
         CheckAuth.DOKill();
     }
 
@@ -487,7 +487,7 @@ public class MainMenuManager : MonoBehaviour
         // real timeout past 40 s.
         while (elapsed < maxWaitTime)
         {
-            UnityWebRequest request = UnityWebRequest.Get(statusUrl);
+            using UnityWebRequest request = UnityWebRequest.Get(statusUrl);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)

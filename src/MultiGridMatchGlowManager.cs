@@ -20,6 +20,7 @@ public class MultiGridMatchGlowManager : MonoBehaviour
     public Sprite glowSprite;
 
     private int[][,] grids = new int[6][,];
+    private HashSet<GameObject> m_Glowing = new HashSet<GameObject>();
 
     private void Start()
     {
@@ -30,10 +31,11 @@ public class MultiGridMatchGlowManager : MonoBehaviour
     {
         for (int i = 0; i < 6; i++)
         {
-            // int.Parse throws on any non-numeric entry, which stops parsing of this and all later
-            // grids.
+            // Empty or non-numeric entries are dropped, so a trailing comma is harmless and any
+            // other bad entry leaves the count short of 25.
             int[] flatGrid = gridStrings[i]
                 .Split(',')
+                .Where(s => int.TryParse(s, out _))
                 .Select(s => int.Parse(s.Trim()))
                 .ToArray();
 
@@ -93,10 +95,10 @@ public class MultiGridMatchGlowManager : MonoBehaviour
                             // gives the glow objects.
                             string targetName = $"NumberGlow_{val}_G{g + 1}";
                             var targetObj = Bingo.UIManager.Instance.m_NumberGlow.FirstOrDefault(x => x.name == targetName);
-                            if (targetObj != null)
+                            if (targetObj != null && m_Glowing.Add(targetObj))
                             {
-                                // A number found in several matches gets one looping coroutine per
-                                // match, and nothing stops them except DisableAllGlows.
+                                // A number found in several matches, or by a later check, keeps the
+                                // one looping coroutine it has until DisableAllGlows stops it.
                                 StartCoroutine(GlowEffect(targetObj));
                             }
                         }
@@ -194,6 +196,7 @@ public class MultiGridMatchGlowManager : MonoBehaviour
     {
         // This stops every coroutine on this component, not only the glow loops.
         StopAllCoroutines();
+        m_Glowing.Clear();
         foreach (GameObject obj in Bingo.UIManager.Instance.m_NumberGlow)
         {
             Image img = obj.GetComponent<Image>();
