@@ -137,8 +137,9 @@ namespace Bingo
             {
                 textField.text = current.ToString("F0");
 
-                // Steps of one; a fraction below one is taken in a single last step.
-                var deduct = Mathf.Min(1, current);
+                // As many steps of one as speed fits into the last frame, at least one; a fraction
+                // below one is taken in a single last step.
+                var deduct = Mathf.Min(Mathf.Max(1, Mathf.FloorToInt(Time.deltaTime / speed)), current);
                 current -= deduct;
                 totalFinalAmount += deduct;
 

@@ -129,6 +129,15 @@ namespace Game.Tests
             }
             Assert.Contains("interactable=false", show["BetButton"]);
             Assert.Equal(sum, PendingOnServer());
+
+            // A larger win counts at its tier's speed, not one a frame: 200 on each spot wins 160 or more a box.
+            Take(s);
+            s.Send(Enumerable.Range(1, 5).SelectMany(k => Enumerable.Repeat($"click Spot{k}", 200)).Append("click BetButton").ToArray());
+            int big = ((JArray)JObject.Parse(s.Wait("StartResult Response: ").Split("Response: ")[1])["boxesWin"]).Sum(b => (int)b["winAmount"]);
+            s.Wait(@"\[AnimateAll\] Box 0 ");
+            DateTime counting = DateTime.UtcNow;
+            s.Wait("All boxes finished countdown", 40);
+            Assert.InRange((DateTime.UtcNow - counting).TotalSeconds, 0, big / 100.0);
         }
 
         [Fact]
