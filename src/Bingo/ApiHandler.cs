@@ -398,7 +398,7 @@ namespace Bingo
         public IEnumerator GetUserPointsBalance(string userId, Action<float> onBalanceReceived)
         {
             string url = m_BaseUrl + m_Balance + $"?id={userId}";
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)
@@ -684,7 +684,7 @@ namespace Bingo
                     string drawResult = string.Join("-", drawResults.Select(d => d.ToString()));
 
                     Debug.Log("🎯 Draw Results (formatted): " + drawResult);
-                    int latestHistoryReward = firstEntry["booster"]?.Value<int>() ?? 0;
+                    latestHistoryReward = firstEntry["booster"]?.Value<int>() ?? 0;
 
                     Debug.Log($"🚀Previous Booster: {latestHistoryReward}");
 

@@ -150,8 +150,8 @@ namespace Bingo
                 yield return new WaitForSeconds(0.08f);
             }
 
-            // Final guarantee: exact value shown
-            m_Coins.text = toValue.ToString("F2");
+            // Final guarantee: the stored total shown, with any change made while counting
+            UpdateCoinUI();
         }
 
 
