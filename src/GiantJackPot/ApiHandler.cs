@@ -438,14 +438,13 @@ namespace GiantJackPot
                     GameHistoryHandler.Instance.AddHistoryItem(draw.drawno);
                 }
 
-                // Latched once. Index 9 assumes the response holds at least ten draws, and fewer
-                // throws IndexOutOfRangeException.
+                // Latched once, from the last entry: the latest draw, however many the reply holds.
                 if (!hasSetLatestHistoryReward)
                 {
                     if (!isPrevBetDataValue)
                     {
                         hasSetLatestHistoryReward = true;
-                        latestHistoryReward = response.data[9].drawno;
+                        latestHistoryReward = response.data[response.data.Length - 1].drawno;
                     }
                 }
             }
@@ -738,7 +737,7 @@ namespace GiantJackPot
         {
             string url = $"{m_BaseUrl}{m_Balance}?id={userId}";
 
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)

@@ -30,14 +30,14 @@ namespace GiantJackPot
         {
             UIManager.Instance.DeActiveReBet();
             UIManager.Instance.StopBetWinGlow();
-            // The threshold here is > 3, while the keyboard path uses >= 5. It is checked before
-            // the new chip is added.
-            if (BetManager.Instance.GetTotalBetAmount() > 3)
+            AddBet();
+
+            // The threshold here is >= 5, as on the keyboard path. It is checked after the new
+            // chip is added.
+            if (BetManager.Instance.GetTotalBetAmount() >= 5)
             {
                 UIManager.Instance.GlowBetOk(true);
             }
-
-            AddBet();
         }
 
         public void OnPointerDown(PointerEventData eventData)
@@ -181,8 +181,8 @@ namespace GiantJackPot
         {
             if (betAmount > 0)
             {
-                // Checked before this stake is removed, so the total here still includes it.
-                if (BetManager.Instance.GetTotalBetAmount() < 6)
+                // Checked before this stake is removed, so it is taken off the total here.
+                if (BetManager.Instance.GetTotalBetAmount() - betAmount < 5)
                 {
                     UIManager.Instance.m_BottomMessageBox.text = "Please Bet to Start Game . Minimum Bet=5";
                     UIManager.Instance.GlowBetOk(false);

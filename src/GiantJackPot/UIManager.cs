@@ -377,14 +377,14 @@ namespace GiantJackPot
 
         public void CancelSpecificBetClicked()
         {
-            // The message is reset when the total is below 5 before cancelling. The check uses the
-            // total from before the cancel.
+            BetManager.Instance.CancelSpecificBet();
+            // The message is reset when the total is below 5 after cancelling. The check uses the
+            // total from after the cancel.
             if (BetManager.Instance.GetTotalBetAmount() < 5)
             {
                 m_BottomMessageBox.text = "Please Bet to Start Game . Minimum Bet -5";
                 GlowBetOk(false);
             }
-            BetManager.Instance.CancelSpecificBet();
         }
 
         public void SetTotalBetPlacedValue()
@@ -618,9 +618,9 @@ namespace GiantJackPot
 
         public void OnBetButtonClicked()
         {
-            // The bet is accepted only when the total is above 3. The connection check runs only
-            // in that case, so a small bet needs no connection.
-            if (BetManager.Instance.GetTotalBetAmount() > 3)
+            // The bet is accepted only when the total reaches the minimum of 5. The connection
+            // check runs only in that case, so a small bet needs no connection.
+            if (BetManager.Instance.GetTotalBetAmount() >= 5)
             {
 
                 //check for internet Connection

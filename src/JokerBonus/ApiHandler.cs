@@ -387,13 +387,12 @@ namespace JokerBonus
                     GameHistoryHandler.Instance.AddHistoryItem(item.drawno);
                 }
 
-                // Index 9 assumes at least ten history entries; a shorter list throws here after
-                // the history items were already added. It is set once, and skipped when previous
-                // bet data has already marked a bet.
+                // The last entry is the latest draw, however many the reply holds. It is set once,
+                // and skipped when previous bet data has already marked a bet.
                 if (!hasSetLatestHistoryReward && !isPrevBetDataValue)
                 {
                     hasSetLatestHistoryReward = true;
-                    latestHistoryReward = response.data[9].drawno;
+                    latestHistoryReward = response.data[response.data.Length - 1].drawno;
                 }
             }
             else
@@ -683,7 +682,7 @@ namespace JokerBonus
         {
             string url = m_BaseUrl + m_Balance + "?id=" + userId;
 
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)

@@ -20,18 +20,18 @@ namespace JokerBonus
         }
 
         /// <summary>
-        /// The glow checks the total before AddBet runs, so it reflects the amount staked before
-        /// this click.
+        /// The glow checks the total after AddBet runs, so it reflects the amount staked with this
+        /// click.
         /// </summary>
         void OnBetButtonClicked()
         {
             UIManager.Instance.DeActiveReBet();
             UIManager.Instance.StopBetWinGlow();
-            if (BetManager.Instance.GetTotalBetAmount() > 3)
+            AddBet();
+            if (BetManager.Instance.GetTotalBetAmount() >= 5)
             {
                 UIManager.Instance.GlowBetOk(true);
             }
-            AddBet();
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace JokerBonus
         public void OnKeyboardBet()
         {
             UIManager.Instance.StopBetWinGlow();
-            // Here the glow threshold is 5 or more, while the click path uses more than 3.
+            // Here the glow threshold is 5 or more, as on the click path.
             if (BetManager.Instance.GetTotalBetAmount() >= 5)
             {
                 UIManager.Instance.GlowBetOk(true);
@@ -166,14 +166,14 @@ namespace JokerBonus
 
 
         /// <summary>
-        /// The minimum-bet message is checked against the total before this chip is removed. The
-        /// refund is applied before betAmount is zeroed, otherwise nothing would be returned.
+        /// The minimum-bet message is checked against the total left once this chip is removed.
+        /// The refund is applied before betAmount is zeroed, otherwise nothing would be returned.
         /// </summary>
         public void ClearThisBet()
         {
             if (betAmount > 0)
             {
-                if (BetManager.Instance.GetTotalBetAmount() < 6)
+                if (BetManager.Instance.GetTotalBetAmount() - betAmount < 5)
                 {
                     UIManager.Instance.m_BottomMessageBox.text =
                         "Please Bet to Start Game . Minimum Bet=5";

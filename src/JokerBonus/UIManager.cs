@@ -370,15 +370,15 @@ namespace JokerBonus
 
         public void CancelSpecificBetClicked()
         {
-            // Below 5 the prompt is reset and the BetOk glow turned off before the cancel. The
-            // check reads the total before CancelSpecificBet changes it.
+            BetManager.Instance.CancelSpecificBet();
+
+            // Below 5 the prompt is reset and the BetOk glow turned off. The check reads the
+            // total after CancelSpecificBet changed it.
             if (BetManager.Instance.GetTotalBetAmount() < 5f)
             {
                 m_BottomMessageBox.text = "Please Bet to Start Game . Minimum Bet -5";
                 GlowBetOk(false);
             }
-
-            BetManager.Instance.CancelSpecificBet();
         }
 
         #region Totalbetplace
@@ -576,9 +576,9 @@ namespace JokerBonus
 
         public void OnBetButtonClicked()
         {
-            // The bet is accepted only when the total is above 3. The message text names 5 as the
-            // minimum, but only this check decides.
-            if (BetManager.Instance.GetTotalBetAmount() > 3)
+            // The bet is accepted only when the total reaches the minimum of 5 that the message
+            // text names.
+            if (BetManager.Instance.GetTotalBetAmount() >= 5)
             {
                 if (NetworkConnectivity.Instance != null)
                 {

@@ -445,12 +445,12 @@ namespace _7up7Down
                 }
 
                 // Captures the latest reward only once, and only if previous bet data had not set
-                // isPrevBetDataValue. The latest entry is read at index 9, so the data must hold
-                // at least 10 items or this throws.
+                // isPrevBetDataValue. The latest entry is the last one, however many the reply
+                // holds.
                 if (!hasSetLatestHistoryReward && !isPrevBetDataValue)
                 {
                     hasSetLatestHistoryReward = true;
-                    latestHistoryReward = historyResponse.data[9].drawno;
+                    latestHistoryReward = historyResponse.data[historyResponse.data.Length - 1].drawno;
                 }
             }
             else
@@ -656,8 +656,7 @@ namespace _7up7Down
         public IEnumerator GetUserPointsBalance(string userId, Action<float> onBalanceReceived)
         {
             string url = $"{m_BaseUrl}{m_Balance}?id={userId}";
-            // This request is not in a using block, unlike GetRequest and PostRequest.
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
 
             yield return request.SendWebRequest();
 

@@ -133,8 +133,12 @@ namespace Game.Tests
         public void BetOkAcceptsAndNextRoundsUnacceptedBetIsAcceptedAtTenSeconds()
         {
             using var p = Ready();
+            // 4 is under the minimum bet of 5: BET OK leaves betting open; one chip more is accepted.
             p.Send(Clicks("Bet4", 4));
             p.Send("click BetOk");
+            p.WaitFor("^text Board/Bet4/totalBetPlaced: 4$");
+            Assert.Contains("interactable=true", p.Show("Board/Bet4"));
+            p.Send("click Bet4", "click BetOk");
             p.WaitFor(Accepted);
             p.WaitFor("CreateBet Response: .*\"success\":true");
             Assert.Contains("interactable=false", p.Show("Board/Bet4"));
@@ -142,8 +146,8 @@ namespace Game.Tests
             // After the round's result, a bet without BET OK is sent when betting closes.
             p.WaitFor(Timer + "59$", 70);
             if (Number(p.WaitFor("WIN-AMOUNT = ")) > 0) Take(p);
-            p.Send(Clicks("Bet4", 4));
-            p.WaitFor("^text Board/Bet4/totalBetPlaced: 4$");
+            p.Send(Clicks("Bet4", 5));
+            p.WaitFor("^text Board/Bet4/totalBetPlaced: 5$");
             p.WaitFor(Timer + "10$", 60);
             p.WaitFor("Auto Bet Placed");
             p.WaitFor("CreateBet Response: .*\"success\":true");
@@ -156,7 +160,7 @@ namespace Game.Tests
         public void RoundResultDropsLostBetsAndReopensBettingOrShowsTheWin()
         {
             using var p = Ready();
-            p.Send(Clicks("Bet6", 4));
+            p.Send(Clicks("Bet6", 5));
             p.Send("click BetOk");
             p.WaitFor(Accepted);
             p.WaitFor(Timer + "59$", 70);
@@ -230,7 +234,7 @@ namespace Game.Tests
         public void ComingBackInTheSameRoundRestoresAcceptedBetsAndBlinksPreviousPin()
         {
             using var p = Ready();
-            p.Send(Clicks("Bet2", 4));
+            p.Send(Clicks("Bet2", 5));
             p.Send("click BetOk");
             p.WaitFor(Accepted);
             p.Send("click Close");
@@ -238,8 +242,8 @@ namespace Game.Tests
             p.Send("click " + m_Game.Replace(" ", ""));
             p.WaitFor("^scene " + m_Game + "$");
             p.WaitFor("Prev Bet Ok");
-            p.WaitFor("^text Board/Bet2/totalBetPlaced: 4$");
-            p.WaitFor("^text UIManager/m_TotalBetPlaced: 4$");
+            p.WaitFor("^text Board/Bet2/totalBetPlaced: 5$");
+            p.WaitFor("^text UIManager/m_TotalBetPlaced: 5$");
             Assert.Contains("interactable=false", p.Show("Board/Bet2"));
             Assert.Contains(Enumerable.Range(0, 5).Select(_ => { p.Send("wait 0.1"); return p.ShowAll(); }).ToList(),
                 screen => screen.Any(l => l.StartsWith("show UIManager/RedPin")));
