@@ -93,9 +93,10 @@ namespace TitliSorat
             else
             {
                 Debug.Log("App resumed. Re-fetching timer...");
-                if (timerCoroutine != null) // if its already Running first then stop it
+                if (timerCoroutine != null) // if its already Running, restart it from the stored time; the fetched time replaces it when it differs
                 {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = StartCoroutine(CountdownTimer());
                 }
 
                 if (currentTime > 0 && currentTime < 6)
@@ -116,9 +117,12 @@ namespace TitliSorat
             if (hasFocus)
             {
                 Debug.Log("Focus gained — resume or refresh timer");
-                // Re-call timer fetch if needed
+                // Re-call timer fetch if needed; the countdown goes on from the stored time until it answers
                 if (timerCoroutine != null)
+                {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = StartCoroutine(CountdownTimer());
+                }
 
                 // if timer is near 0
                 if (currentTime > 0 && currentTime < 6)
@@ -140,6 +144,8 @@ namespace TitliSorat
 
         public void StartGame()
         {
+            if (internetMonitorCoroutine != null)
+                StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
 
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
@@ -745,7 +751,7 @@ namespace TitliSorat
         {
             string fullUrl = m_BaseUrl + m_Balance + "?id=" + userId;
 
-            UnityWebRequest request = UnityWebRequest.Get(fullUrl);
+            using UnityWebRequest request = UnityWebRequest.Get(fullUrl);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)

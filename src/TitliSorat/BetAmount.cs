@@ -162,9 +162,9 @@ namespace TitliSorat
         {
             if (betAmount > 0)
             {
-                // The total here is measured before this square is removed, so the check compares
-                // against the old total.
-                if (BetManager.Instance.GetTotalBetAmount() < 6)
+                // The total here is measured before this square is removed, so this square's stake
+                // is taken off it to compare what is left against the minimum of 5.
+                if (BetManager.Instance.GetTotalBetAmount() - betAmount < 5)
                 {
                     UIManager.Instance.m_BottomMessageBox.text = "Please Bet to Start Game . Minimum Bet=5";
                     UIManager.Instance.GlowBetOk(false);

@@ -369,9 +369,9 @@ namespace TitliSorat
             var existingBet = playerBets.Find(b => b.bet == bet);
             if (existingBet != null)
             {
-                // BetAmount.betAmount is refunded, and it is then zeroed even if it differs from
-                // the entry's amount.
-                bet.BackBetAmount(existingBet.amount, true); // Refund and update UI
+                // BetAmount.betAmount is refunded, the stake of every entry of this square (Rebet can
+                // add a second one), and it is then zeroed.
+                bet.BackBetAmount(bet.betAmount, true); // Refund and update UI
                 bet.betAmount = 0;
                 bet.SetCurrentBetAmountOnChips();
 

@@ -94,6 +94,9 @@ namespace TitliSorat
 
 		private void SaveCoins()
 		{
+			// A count-up still running would write its old target over the new balance.
+			if (coinAnimationCoroutine != null)
+				StopCoroutine(coinAnimationCoroutine);
 			PlayerPrefs.SetFloat(COIN_KEY, totalCoins);
 			PlayerPrefs.Save();
 			UpdateCoinUI();
