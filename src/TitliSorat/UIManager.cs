@@ -382,13 +382,13 @@ namespace TitliSorat
 
         public void CancelSpecificBetClicked()
         {
-            // The check uses the total before the cancel below is applied.
+            BetManager.Instance.CancelSpecificBet();
+            // The check uses the total after the cancel above is applied.
             if (BetManager.Instance.GetTotalBetAmount() < 5)
             {
                 m_BottomMessageBox.text = "Please Bet to Start Game . Minimum Bet -5";
                 GlowBetOk(false);
             }
-            BetManager.Instance.CancelSpecificBet();
         }
         public void SetTotalBetPlacedValue()
         {
