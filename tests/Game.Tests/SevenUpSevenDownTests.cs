@@ -19,8 +19,12 @@ namespace Game.Tests
         [Fact]
         public void EnteringShowsBalanceHistoryTitleAndTheSocketCountdownWithBettingOpen()
         {
-            using var p = Enter(settle: false);
-            p.Show("NoTouch");
+            using var p = new PlayerSession();
+            p.LogIn("10000011", "pass1011");
+            // The show runs in the frame after Start, before the socket's first tick can be handled.
+            p.Send("click 7Up7Down", "wait 0.001", "show");
+            p.WaitFor("^scene 7 Up 7 Down$");
+            Assert.StartsWith("show NoTouch", p.WaitFor("^(show NoTouch( |$)|shown$)"));
             int first = Int(p.WaitFor(@"^text Timer: \d\d$", 15));
             Assert.Null(Shown(p.ShowAll(), "NoTouch"));
             if (first > 0) p.WaitFor($"^text Timer: {first - 1:00}$", 3);
