@@ -19,11 +19,8 @@ namespace Game.Tests
         [Fact]
         public void EnteringShowsBalanceHistoryTitleAndTheSocketCountdownWithBettingOpen()
         {
-            using var p = new PlayerSession();
-            p.LogIn("10000011", "pass1011");
             // The show runs in the frame after Start, before the socket's first tick can be handled.
-            p.Send("click 7Up7Down", "wait 0.001", "show");
-            p.WaitFor("^scene 7 Up 7 Down$");
+            using var p = Enter(false, "wait 0.001", "show");
             Assert.StartsWith("show NoTouch", p.WaitFor("^(show NoTouch( |$)|shown$)"));
             int first = Int(p.WaitFor(@"^text Timer: \d\d$", 15));
             Assert.Null(Shown(p.ShowAll(), "NoTouch"));
@@ -241,14 +238,14 @@ namespace Game.Tests
             off.WaitFor("^text MainMenuManager/m_bottomMessageBoxTnternet: Could Not Connect To Server$", 5);
         }
 
-        /// <summary>Logs in (after any bet that an earlier test left in the round is drawn and its win taken) and opens the game.</summary>
-        static PlayerSession Enter(bool settle = true)
+        /// <summary>Logs in (after any bet that an earlier test left in the round is drawn and its win taken) and opens the game, sending these commands along with the click.</summary>
+        static PlayerSession Enter(bool settle = true, params string[] withClick)
         {
             var p = new PlayerSession();
             p.LogIn("10000011", "pass1011");
             for (int i = 0; settle && i < 80 && Bets(p).Any(); i++) Thread.Sleep(1000);
             if (settle) Post("/take", new JObject { ["id"] = User(p), ["gameId"] = Game(p) });
-            p.Send("click 7Up7Down");
+            p.Send(withClick.Prepend("click 7Up7Down").ToArray());
             p.WaitFor("^scene 7 Up 7 Down$");
             return p;
         }
