@@ -141,7 +141,9 @@ namespace Game.Tests
         public void SpaceTakesTheWinWhichCountsDownWhileTheServerCreditsItAndTheBalanceCountsUp()
         {
             using var p = Enter();
-            WinRound(p);
+            // The client counts only its own stakes, so after a round lost to a 7 it shows more than
+            // the server holds and a take sets the balance without a count-up; the take re-reads it.
+            while (WinRound(p) > 1) p.Send("key Space");
             int before = Balance(p), after = before + Win;
             p.Send("key Space");
             int shown;
@@ -262,9 +264,10 @@ namespace Game.Tests
 
         /// <summary>
         /// Plays rounds until this user wins: the player stakes 50 on 7 Up and the test, as a second
-        /// client of the same user, 50 on 7 Down, so any card but 7 pays Win. Returns at the zero.
+        /// client of the same user, 50 on 7 Down, so any card but 7 pays Win. Returns at the zero,
+        /// with the number of rounds played.
         /// </summary>
-        static void WinRound(PlayerSession p)
+        static int WinRound(PlayerSession p)
         {
             for (int round = 0; round < 3; round++)
             {
@@ -276,7 +279,7 @@ namespace Game.Tests
                 if (Int(p.WaitFor(@"^log: Socket win: result \d+, amount \d+$", 70)) == Win)
                 {
                     p.WaitFor($"^text WinAmount: {Win}$", 3);
-                    return;
+                    return round + 1;
                 }
             }
             throw new TimeoutException("three sevens in a row");
