@@ -23,8 +23,8 @@ namespace Game.Tests
             using var p = Enter(false, "wait 0.001", "show");
             Assert.StartsWith("show NoTouch", p.WaitFor("^(show NoTouch( |$)|shown$)"));
             int first = Int(p.WaitFor(@"^text Timer: \d\d$", 15));
+            if (first > 0) p.WaitFor($"^text Timer: {first - 1:00}$", 3); // before a show, which skips the lines it waits past
             Assert.Null(Shown(p.ShowAll(), "NoTouch"));
-            if (first > 0) p.WaitFor($"^text Timer: {first - 1:00}$", 3);
             Assert.True(p.Saw($@"^text PlayerData/Balance: {Balance(p)}\.00$"));
 
             WaitBetting(p, 3);
