@@ -31,7 +31,7 @@ namespace UnityEngine
             while (!Engine.s_Quit)
             {
                 DateTime start = DateTime.UtcNow;
-                while (Time.realtimeSinceStartup >= s_BusyUntil && !Engine.s_Quit && !Engine.StartPending)
+                while (Time.time >= s_BusyUntil && !Engine.s_Quit && !Engine.StartPending)
                 {
                     if (s_Held.go is not null) Release();
                     else if (s_Commands.TryTake(out string cmd)) Run(cmd.Trim());
@@ -59,7 +59,7 @@ namespace UnityEngine
                     break;
                 case "hold":
                     s_Held = (Pointer(name, PointerEventData.InputButton.Left, false), s_Held.data);
-                    s_BusyUntil = Time.realtimeSinceStartup + Seconds(parts[2]);
+                    s_BusyUntil = Time.time + Seconds(parts[2]);
                     break;
                 case "type":
                     TMPro.TMP_InputField field = Named(name)?.GetComponent<TMPro.TMP_InputField>();
@@ -70,7 +70,7 @@ namespace UnityEngine
                     Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), name, true));
                     break;
                 case "wait":
-                    s_BusyUntil = Time.realtimeSinceStartup + Seconds(name);
+                    s_BusyUntil = Time.time + Seconds(name); // frame time, so even a short wait lets a frame run
                     break;
                 case "show":
                     foreach (GameObject go in Engine.AllObjects().Where(g => g.activeInHierarchy)) Engine.Out("show " + Describe(go));
