@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 7: the Bingo scene from the player against the server stand-in, as player 10000008.</summary>
+    /// <summary>The Bingo scene from the player against the server stand-in, as player 10000008.</summary>
     public class BingoTests
     {
         const string User = "6650a1f2c3d4e5f6b0000008", GameId = "6650a1f2c3d4e5f6c0000002";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 16: FunTripleChance's three history columns, in the engine stand-in (its game is not in this code).</summary>
+    /// <summary>FunTripleChance's three history columns, in the engine stand-in (its game is not in this code).</summary>
     public class FunTripleChanceHistoryTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 8: the Joker Bonus and Giant Jackpot rounds, from the player against the server. The two
+    /// The Joker Bonus and Giant Jackpot rounds, from the player against the server. The two
     /// games are near copies, so every job runs for each (the two nested classes, run side by side).
     /// </summary>
     public abstract class JokerBonusTests

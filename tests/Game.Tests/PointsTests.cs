@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 4: the main menu's points transfer and its receivables and transferables lists.</summary>
+    /// <summary>The main menu's points transfer and its receivables and transferables lists.</summary>
     public class PointsTests
     {
         const string Api = "http://127.0.0.1:5055/api/app";

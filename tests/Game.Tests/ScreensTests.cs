@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 5: browser login, location, resolution, Aviator, Video, Test and the main-menu helpers.</summary>
+    /// <summary>Browser login, location, resolution, Aviator, Video, Test and the main-menu helpers.</summary>
     public class ScreensTests
     {
         const string FixedUser = "USERNAME_PLACEHOLDER", FixedPassword = "PASSWORD_PLACEHOLDER", FixedId = "6650a1f2c3d4e5f6b00000f1";
@@ -243,7 +243,7 @@ namespace Game.Tests
             shown.Where(l => l.StartsWith("show ExeLocationPanelAnim/LoadingImage") && Colour(l) == "F77E0A").Select(l => l.Split(' ')[1]).ToArray();
     }
 
-    /// <summary>Issue 5: the inactivity clock, in a class of its own so its 3 minutes run beside the others.</summary>
+    /// <summary>The inactivity clock, in a class of its own so its 3 minutes run beside the others.</summary>
     public class ScreensInactivityTests
     {
         [Fact]

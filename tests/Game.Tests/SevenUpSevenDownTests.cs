@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 9: 7 Up 7 Down, the socket-driven round, side bets and the game-over popup.</summary>
+    /// <summary>7 Up 7 Down, the socket-driven round, side bets and the game-over popup.</summary>
     public class SevenUpSevenDownTests
     {
         const int Win = 100; // WinRound stakes 50 on each side; the winning side pays 2x

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 3: splash, login, main menu, logout and the game buttons (players 10000001, 10000002).</summary>
+    /// <summary>Splash, login, main menu, logout and the game buttons (players 10000001, 10000002).</summary>
     public class StartTests
     {
         [Fact]

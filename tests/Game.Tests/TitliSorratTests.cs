@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 6: Titli Sorrat, a whole round from entering to taking the win (player 10000007).</summary>
+    /// <summary>Titli Sorrat, a whole round from entering to taking the win (player 10000007).</summary>
     public class TitliSorratTests
     {
         const string UserId = "6650a1f2c3d4e5f6b0000007";
