@@ -24,7 +24,6 @@ public class AnimateBottomText : MonoBehaviour
     /// </summary>
     void LoopTextColor()
     {
-        Color original = bottomText.color;
          Color targetColor = new Color(0.035f, 1f, 0.831f); // #09FFD4
 
         bottomText
