@@ -133,7 +133,7 @@ public class MainMenuManager : MonoBehaviour
         // after install or after logout's DeleteAll.
         if (PlayerPrefs.GetInt("FirstTimeMainMenu", 1) == 1)
         {
-            CheckAuthAim();
+            CheckAuthAnim();
             PlayerPrefs.SetInt("FirstTimeMainMenu", 0);
             PlayerPrefs.Save();
         }
@@ -229,8 +229,7 @@ public class MainMenuManager : MonoBehaviour
         yield return request.SendWebRequest();
         if (request.result == UnityWebRequest.Result.Success)
         {
-            string jsonResponse = request.downloadHandler.text;
-            JObject json = JObject.Parse(jsonResponse);
+            JObject json = JObject.Parse(request.downloadHandler.text);
             // A missing or non-numeric "balance" field becomes 0. JObject.Parse throws on a
             // non-JSON body; that ends the coroutine, so the callback never runs.
             float balance = float.TryParse(json["balance"]?.ToString(), out float result) ? result : 0;
@@ -425,7 +424,7 @@ public class MainMenuManager : MonoBehaviour
     /// Fades CheckAuth to 0 over 0.2 s and back forever. The desktop build skips it, since that
     /// build runs its own location check.
     /// </summary>
-    private void CheckAuthAim()
+    private void CheckAuthAnim()
     {
 
         if (isExeBuild)
@@ -492,11 +491,10 @@ public class MainMenuManager : MonoBehaviour
 
             if (request.result == UnityWebRequest.Result.Success)
             {
-                string response = request.downloadHandler.text;
                 // A non-JSON response throws here and ends the coroutine, leaving Chrome and the
                 // location panel open.
-                JObject obj = JObject.Parse(response);
-                bool locationSaved = obj["locationSaved"]?.Value<bool>() == true;
+                JObject json = JObject.Parse(request.downloadHandler.text);
+                bool locationSaved = json["locationSaved"]?.Value<bool>() == true;
 
                 if (locationSaved)
                 {
