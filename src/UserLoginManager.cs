@@ -407,10 +407,9 @@ public class UserLoginManager : MonoBehaviour
 
                     password = "";
 
-                    var kb = m_passwordKeyboardManager;
-                    if (kb != null && kb.isPassword)
+                    if (m_passwordKeyboardManager != null && m_passwordKeyboardManager.isPassword)
                     {
-                        password = kb.GetActualText().Trim();
+                        password = m_passwordKeyboardManager.GetActualText().Trim();
                     }
                     else
                     {
@@ -479,14 +478,13 @@ public class UserLoginManager : MonoBehaviour
             JObject responseJson = JObject.Parse(request.downloadHandler.text);
             if (responseJson["success"]?.Value<bool>() == true)
             {
-                string transformedUsername = username; // or however you got username
                 string userId = responseJson["_id"]?.ToString();
                 string adminId = responseJson["adminId"]?.ToString();
                 PlayerPrefs.SetString("UserId", userId);
 
                 PlayerPrefs.SetString("AdminId", adminId);
                 PlayerPrefs.DeleteKey("Password");
-                PlayerPrefs.SetString("Username", transformedUsername);
+                PlayerPrefs.SetString("Username", username);
 
 
                 //from here game list
@@ -669,9 +667,9 @@ public class UserLoginManager : MonoBehaviour
     }
     public void StartGame()
     {
-        StartCoroutine(StartGamee());
+        StartCoroutine(StartGameCoroutine());
     }
-    private IEnumerator StartGamee()
+    private IEnumerator StartGameCoroutine()
     {
         StartImage.sprite = StartSprite; // Change start button sprite
         yield return new WaitForSeconds(0.5f); // Optional delay for visual effect
@@ -917,8 +915,7 @@ public class UserLoginManager : MonoBehaviour
             else
             {
                 print("ppppppppppppppppp2222222222222222222");
-                string maskedPassword = new string('.', password.Length);
-                finalPasswordPreview.text = maskedPassword;
+                finalPasswordPreview.text = new string('.', password.Length);
             }
             finalPasswordPreview.ForceMeshUpdate(); // Ensure text renders immediately
             Debug.Log($"Final password preview updated (length: {password.Length})");
@@ -955,8 +952,7 @@ public class UserLoginManager : MonoBehaviour
         showPasswordPreview = !showPasswordPreview;
 
         // Update current password preview with new visibility setting
-        string currentPassword = GetActualPasswordText();
-        UpdateFinalPasswordPreview(currentPassword);
+        UpdateFinalPasswordPreview(GetActualPasswordText());
 
         Debug.Log($"Password preview visibility toggled: {(showPasswordPreview ? "Visible" : "Hidden")}");
     }
