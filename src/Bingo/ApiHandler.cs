@@ -134,8 +134,7 @@ namespace Bingo
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string currentGameId = this.gameId; // Capture the current gameId value
-            string url = $"{m_BaseUrl}/win?id={userId}&gameId={currentGameId}";
+            string url = $"{m_BaseUrl}/win?id={userId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
 
@@ -240,7 +239,6 @@ namespace Bingo
             print("StartResult");
 
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId; // Capture the current gameId value
 
             // Build the request URL using the m_StartResult endpoint (e.g., "/startResult")
             string url = $"{m_BaseUrl}{m_StartResult}?userId={userId}&gameId={gameId}";
@@ -330,9 +328,8 @@ namespace Bingo
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string currentGameId = this.gameId; // reference the global gameId
             string url = m_BaseUrl + m_Take;
-            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = currentGameId });
+            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameId });
             StartCoroutine(PostRequest(url, jsonBody, ProcessSetTakeResponse));
         }
 
@@ -366,8 +363,7 @@ namespace Bingo
                 JObject root = JObject.Parse(json);
                 if (root["success"]?.Value<bool>() ?? false)
                 {
-                    int balance = root["updatedBalance"]?.Value<int>() ?? 0;
-                    playerBalance = balance;
+                    playerBalance = root["updatedBalance"]?.Value<int>() ?? 0;
                     Debug.Log($"✅ Balance updated: {playerBalance}");
                     PlayerData.Instance.SetPlayerBalance(true); // update balance in UI
 
@@ -455,7 +451,6 @@ namespace Bingo
         public void UpdateUserWinAmount(int amount)
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId; // Capture the current gameId value
 
             var body = new UpdateAmountRequestBody
             {
@@ -479,7 +474,6 @@ namespace Bingo
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId; // Capture the current gameId value
 
             string url = m_BaseUrl + $"/bingopreviousdata?userId={userId}&gameId={gameId}";
             Debug.Log("📡 Requesting Bet Data from: " + url);
@@ -556,14 +550,13 @@ namespace Bingo
                     JArray betArray = (JArray)item.Value;
 
                     float amount = 0f;
-                    foreach (JToken betNum in betArray)
+                    foreach (JToken betEntry in betArray)
                     {
-                        float val = betNum["sumDrawQty"]?.Value<float>() ?? 0f;
-                        amount += val;
+                        amount += betEntry["sumDrawQty"]?.Value<float>() ?? 0f;
 
                         if (!resultPrinted)
                         {
-                            string resultDrawno = betNum["resultDrawno"]?.ToString();
+                            string resultDrawno = betEntry["resultDrawno"]?.ToString();
                             if (!string.IsNullOrEmpty(resultDrawno))
                                 Debug.Log("🎯 Result Draw Number: " + resultDrawno);
                             else
@@ -572,8 +565,7 @@ namespace Bingo
                         }
                     }
 
-                    string amountStr = amount.ToString("0.##");
-                    Debug.Log(label + " x " + amountStr);
+                    Debug.Log(label + " x " + amount.ToString("0.##"));
                     m_BetKey = label;
                     TestAddBetFromKey(label, amount);
                 }
@@ -640,10 +632,9 @@ namespace Bingo
 
         }
 
-        //-----------------------------------SHOW PREVIOUS RESULT DATA - Booster - updated
+        //-----------------------------------SHOW PREVIOUS RESULT DATA - Booster
         public void GetLastDrawResult()
         {
-            string gameId = this.gameId;
             string userId = PlayerPrefs.GetString("UserId");
 
             // Construct the new URL using the resultByUser endpoint
