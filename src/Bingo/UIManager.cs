@@ -174,8 +174,7 @@ public void StartBetAmountGlowBlink()
         // emptied in StopAllBetAmountGlowBlink.
         if (!clickedIndices.Contains(i))
         {
-            Coroutine c = StartCoroutine(BetAmountGlowBlink(i));
-            activeCoroutines[i] = c;
+            activeCoroutines[i] = StartCoroutine(BetAmountGlowBlink(i));
         }
     }
 }
@@ -207,8 +206,8 @@ private IEnumerator BetAmountGlowBlink(int index)
 // ✅ call this whenever take or bet button clicked
 private void StopAllBetAmountGlowBlink()
 {
-    foreach (var kvp in activeCoroutines.Values)
-        StopCoroutine(kvp);
+    foreach (var routine in activeCoroutines.Values)
+        StopCoroutine(routine);
 
     // Every glow is turned off, including ones that never blinked, because a stopped coroutine can
     // leave its glow on.
@@ -223,26 +222,22 @@ private void StopAllBetAmountGlowBlink()
         // ✅ Glow function for BetOk
         public void GlowBetOk(bool value)
         {
-            Image im = BetOkGlow.GetComponent<Image>();
-            HandleGlow(BetOkGlow, im, value);
+            HandleGlow(BetOkGlow, BetOkGlow.GetComponent<Image>(), value);
         }
 
         public void GlowTake(bool value)
         {
-            Image im = TakeGlow.GetComponent<Image>();
-            HandleGlow(TakeGlow, im, value);
+            HandleGlow(TakeGlow, TakeGlow.GetComponent<Image>(), value);
         }
 
         public void GlowSmall(bool value)
         {
-            Image im = SmallGlow.GetComponent<Image>();
-            HandleGlow(SmallGlow, im, value);
+            HandleGlow(SmallGlow, SmallGlow.GetComponent<Image>(), value);
         }
 
         public void GlowBig(bool value)
         {
-            Image im = BigGlow.GetComponent<Image>();
-            HandleGlow(BigGlow, im, value);
+            HandleGlow(BigGlow, BigGlow.GetComponent<Image>(), value);
         }
 
         // ✅ Common handler
@@ -256,8 +251,7 @@ private void StopAllBetAmountGlowBlink()
                 // already running instead of stacking loops on the same alpha.
                 if (!activeGlows.ContainsKey(img))
                 {
-                    Coroutine c = StartCoroutine(LoopGlow(img));
-                    activeGlows[img] = c;
+                    activeGlows[img] = StartCoroutine(LoopGlow(img));
                 }
             }
             else
