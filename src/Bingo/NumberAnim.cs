@@ -104,24 +104,24 @@ namespace Bingo
             {
                 // A string with fewer than five parts makes the index lookups below throw even
                 // when fewer boxes exist.
-                var strArray = prevResultNumbersString.Split('-');
+                var numbers = prevResultNumbersString.Split('-');
 
-                for (var i = 0; i < prevResultNumbers.Count && i < strArray.Length; i++)
+                for (var i = 0; i < prevResultNumbers.Count && i < numbers.Length; i++)
                 {
-                    var obj = prevResultNumbers[i];
-                    if (!obj) continue;
+                    var box = prevResultNumbers[i];
+                    if (!box) continue;
 
-                    var text = obj.GetComponentInChildren<TextMeshProUGUI>();
+                    var text = box.GetComponentInChildren<TextMeshProUGUI>();
                     if (text)
                     {
-                        text.text = strArray[i];
+                        text.text = numbers[i];
                         // All five glow values are set from the whole string on every pass through
                         // the loop; this repeats harmlessly once per box with a text.
-                        UIManager.Instance.winNumberGlow.GlowNum_1 = float.Parse(strArray[0]);
-                        UIManager.Instance.winNumberGlow.GlowNum_2 = float.Parse(strArray[1]);
-                        UIManager.Instance.winNumberGlow.GlowNum_3 = float.Parse(strArray[2]);
-                        UIManager.Instance.winNumberGlow.GlowNum_4 = float.Parse(strArray[3]);
-                        UIManager.Instance.winNumberGlow.GlowNum_5 = float.Parse(strArray[4]);
+                        UIManager.Instance.winNumberGlow.GlowNum_1 = float.Parse(numbers[0]);
+                        UIManager.Instance.winNumberGlow.GlowNum_2 = float.Parse(numbers[1]);
+                        UIManager.Instance.winNumberGlow.GlowNum_3 = float.Parse(numbers[2]);
+                        UIManager.Instance.winNumberGlow.GlowNum_4 = float.Parse(numbers[3]);
+                        UIManager.Instance.winNumberGlow.GlowNum_5 = float.Parse(numbers[4]);
                     }
                     else
                     {
@@ -192,8 +192,7 @@ namespace Bingo
             // Spin single targets
             for (var i = 0; i < Targets.Count; i++)
             {
-                var spinner = StartCoroutine(SpinSingleTarget(i));
-                activeSpinners.Add(spinner);
+                activeSpinners.Add(StartCoroutine(SpinSingleTarget(i)));
             }
 
             // Spin the special (single image) target in place
