@@ -92,11 +92,11 @@ namespace Bingo
                 }                
             }
 
-            float tempWinNewAmount = UIManager.Instance.winAmount;
-            print("Previous Amount: " + tempWinNewAmount);
+            float previousWinAmount = UIManager.Instance.winAmount;
+            print("Previous Amount: " + previousWinAmount);
             if (isWin)
             {
-                winAmount = tempWinNewAmount * 2;
+                winAmount = previousWinAmount * 2;
 
                 print($"WinAmount doubled to : {winAmount}");
                 print($"Extra Amount added to winAmount: {winAmount}");
