@@ -147,10 +147,10 @@ namespace Bingo
         public void TakeCollectedSound()
         {
             // Five take-button clicks 0.15s apart, then the take-stop sound.
-            StartCoroutine(PlayBetSoundMultipleTimes(5, 0.15f));
+            StartCoroutine(PlayTakeButtonSoundMultipleTimes(5, 0.15f));
         }
 
-        private IEnumerator PlayBetSoundMultipleTimes(int times, float delay)
+        private IEnumerator PlayTakeButtonSoundMultipleTimes(int times, float delay)
         {
             for (var i = 0; i < times; i++)
             {
