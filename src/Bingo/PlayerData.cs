@@ -135,10 +135,10 @@ namespace Bingo
                 yield break;
             }
 
-            // Step 1: generate a decaying sequence from the difference down to 0
+            // Generate a decaying sequence from the difference down to 0
             var ascending = GenerateDecaySequence(diff, 2f / 3f, 1);
 
-// Step 2: reverse it so the count goes up from small to big
+// Reverse it so the count goes up from small to big
             ascending.Reverse();
 
             foreach (var step in ascending)
