@@ -24,52 +24,52 @@ namespace TitliSorat
 
         public void ClearAllData()
         {
-            foreach (Transform _items in m_HistoryBaseParent)
-                Destroy(_items.gameObject);
+            foreach (Transform item in m_HistoryBaseParent)
+                Destroy(item.gameObject);
         }
 
         public void AddHistoryItem(int result)
         {
-            var _s = Instantiate(UIManager.Instance.historyPrefab, m_HistoryBaseParent);
+            var historyItem = Instantiate(UIManager.Instance.historyPrefab, m_HistoryBaseParent);
             // Results 1 to 12 choose a sprite. Any other value still creates an item and leaves
             // the prefab's sprite as it is.
             switch (result)
             {
                 case 1:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet1;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet1;
                     break;
                 case 2:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet2;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet2;
                     break;
                 case 3:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet3;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet3;
                     break;
                 case 4:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet4;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet4;
                     break;
                 case 5:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet5;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet5;
                     break;
                 case 6:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet6;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet6;
                     break;
                 case 7:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet7;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet7;
                     break;
                 case 8:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet8;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet8;
                     break;
                 case 9:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet9;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet9;
                     break;
                 case 10:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet10;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet10;
                     break;
                 case 11:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet11;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet11;
                     break;
                 case 12:
-                    _s.BetHistoryImage.sprite = UIManager.Instance.Bet12;
+                    historyItem.BetHistoryImage.sprite = UIManager.Instance.Bet12;
                     break;
                 default:
                     break;
