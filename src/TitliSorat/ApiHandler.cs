@@ -1,6 +1,6 @@
-using System; // Added for Action
+using System;
 using System.Collections;
-using System.Collections.Generic; // Added for List
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using TMPro;
@@ -481,7 +481,6 @@ namespace TitliSorat
 
 
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
 
             string fullUrl = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(fullUrl, ProcessWinAmountResponse));
@@ -654,7 +653,6 @@ namespace TitliSorat
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string fullUrl = m_BaseUrl + m_Take;
 
             // Create JSON body
@@ -703,8 +701,7 @@ namespace TitliSorat
 
                 if (success)
                 {
-                    float updatedBalance = parsed["updatedBalance"]?.Value<float>() ?? 0f;
-                    playerBalance = updatedBalance;
+                    playerBalance = parsed["updatedBalance"]?.Value<float>() ?? 0f;
 
                     Debug.Log($"✅ Balance updated: {playerBalance}");
                     PlayerData.Instance.SetPlayerBalance(true);
@@ -824,7 +821,6 @@ namespace TitliSorat
         public void CheckWheelRandom()
         {
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameId = this.gameId;
 
             string url = m_BaseUrl + "/checkwheel?adminId=" + adminId + "&gameId=" + gameId;
 
@@ -870,7 +866,6 @@ namespace TitliSorat
         public void CheckPreviousRandomNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
 
             string url = m_BaseUrl + "/getlastwinnumber?userId=" + userId + "&gameId=" + gameId;
 
@@ -909,7 +904,6 @@ namespace TitliSorat
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
 
             string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
             Debug.Log("📡 Requesting Bet Data from: " + url);
@@ -948,9 +942,7 @@ namespace TitliSorat
                         Debug.LogError("....Prev Bet Ok ..... Raw Previous Bet Data: " + json);
                         BetManager.Instance.ClearPlayerBetsAndNoReturnCoins();
                         // resultDrawno to update text win header
-                        BetInfo firstWinNumber = response.data[0];
-
-                        string resultDrawnoStr = firstWinNumber.resultDrawno;
+                        string resultDrawnoStr = response.data[0].resultDrawno;
                         Debug.Log("✅ First resultDrawno: + " + resultDrawnoStr);
 
                         if (!string.IsNullOrEmpty(resultDrawnoStr))
@@ -982,10 +974,10 @@ namespace TitliSorat
 
                             if (matchedButton != null)
                             {
-                                BetAmount bt = matchedButton.GetComponent<BetAmount>();
-                                if (bt != null)
+                                BetAmount betAmount = matchedButton.GetComponent<BetAmount>();
+                                if (betAmount != null)
                                 {
-                                    BetManager.Instance.SetPreviousBetData(bt, bet.sumDrawQty);
+                                    BetManager.Instance.SetPreviousBetData(betAmount, bet.sumDrawQty);
                                 }
                                 else
                                 {
