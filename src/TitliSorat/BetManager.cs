@@ -82,13 +82,11 @@ namespace TitliSorat
 
         private void ResetButton(GameObject button)
         {
-            Image img = button.GetComponent<Image>();
             button.transform.localScale = Vector3.one;
         }
 
         private void ApplyGlow(GameObject button)
         {
-            Image img = button.GetComponent<Image>();
             button.transform.localScale = new Vector3(1.1f, 1.1f, 1.1f);
         }
 
@@ -100,7 +98,6 @@ namespace TitliSorat
                 // This refunds each square before the list is cleared. Clearing first would leave
                 // nothing to refund.
                 betData.bet.BackBetAmount(betData.amount, true);
-                var renderCol = betData.bet.gameObject.GetComponent<Image>();
             }
             playerBets.Clear();
             UIManager.Instance.SetTotalBetPlacedValue();
@@ -202,8 +199,7 @@ namespace TitliSorat
 
         public string TotalBetToString()
         {
-            string TotalBetAmount = GetTotalBetAmount().ToString();
-            return TotalBetAmount;
+            return GetTotalBetAmount().ToString();
         }
 
         public void AddPlayerPrevBet()
@@ -222,7 +218,7 @@ namespace TitliSorat
         {
             playerPlacedBets.Clear(); // Explicitly reset before checking bets
 
-            List<string> BetVALUE = new List<string>();
+            List<string> betValues = new List<string>();
 
             List<ApiHandler.SimpleDraw> simpleDraws = new List<ApiHandler.SimpleDraw>();	
 
@@ -238,7 +234,7 @@ namespace TitliSorat
                 newBet.amount = bet.amount;
                 playerPlacedBets.Add(newBet);
 
-                BetVALUE.Add($"{numberToFind}X{bet.amount}");
+                betValues.Add($"{numberToFind}X{bet.amount}");
 
                 simpleDraws.Add(new ApiHandler.SimpleDraw
                 {
@@ -249,8 +245,8 @@ namespace TitliSorat
 
             }
 
-            // Convert BetVALUE to the string format
-            string betString = string.Join(",", BetVALUE);
+            // Convert betValues to the string format
+            string betString = string.Join(",", betValues);
             Debug.Log("Formatted Bets: " + betString);
 
             ApiHandler.Instance.CreateBet(TotalBetToString(), simpleDraws);
