@@ -286,20 +286,17 @@ namespace TitliSorat
 
         public void GlowBetOk(bool value)
         {
-            Image image = BetOkGlow.GetComponent<Image>();
-            HandleGlow(BetOkGlow, image, value);
+            HandleGlow(BetOkGlow, BetOkGlow.GetComponent<Image>(), value);
         }
 
         public void GlowPrev(bool value)
         {
-            Image image = PrevGlow.GetComponent<Image>();
-            HandleGlow(PrevGlow, image, value);
+            HandleGlow(PrevGlow, PrevGlow.GetComponent<Image>(), value);
         }
 
         public void GlowTake(bool value)
         {
-            Image image = TakeGlow.GetComponent<Image>();
-            HandleGlow(TakeGlow, image, value);
+            HandleGlow(TakeGlow, TakeGlow.GetComponent<Image>(), value);
         }
 
         // Helper method to handle glow activation and animation
@@ -312,8 +309,7 @@ namespace TitliSorat
                 glowObject.SetActive(true);
                 if (!activeGlows.ContainsKey(glowImage))
                 {
-                    Coroutine glowRoutine = StartCoroutine(LoopGlow(glowImage));
-                    activeGlows[glowImage] = glowRoutine;
+                    activeGlows[glowImage] = StartCoroutine(LoopGlow(glowImage));
                 }
             }
             else
@@ -615,8 +611,7 @@ namespace TitliSorat
         {
             // Every started blink is recorded so StopSpriteChange can stop all of them. Calling
             // this twice runs two blinks on the same pins.
-            Coroutine activeCoroutine = StartCoroutine(ChangeSprite(index));
-            activeSpriteCoroutines.Add(activeCoroutine);
+            activeSpriteCoroutines.Add(StartCoroutine(ChangeSprite(index)));
 
             isWinSpriteChanged = true;
         }
