@@ -110,15 +110,15 @@ namespace TitliSorat
                 if (!halfDonePrinted && i >= totalCycles / 2)
                 {
                     Debug.Log("Half done");
-                    int HardResult = ApiHandler.Instance.GetWinningNumberValue();
-                    MonoBehaviour.print("...Fetched Target Index: " + HardResult.ToString());
+                    int winningNumber = ApiHandler.Instance.GetWinningNumberValue();
+                    MonoBehaviour.print("...Fetched Target Index: " + winningNumber.ToString());
 
                     // With 12 items, index 5 and result 2, stepsNeeded is 9. The nine remaining
                     // passes light items 5 through 11, then 0 and 1.
-                    int stepsNeeded = (HardResult - index + items.Length) % items.Length;
+                    int stepsNeeded = (winningNumber - index + items.Length) % items.Length;
                     totalCycles = i + stepsNeeded + 1; // Extend loop to reach main winner
 
-                    targetIndex = HardResult;
+                    targetIndex = winningNumber;
                     halfDonePrinted = true;
                 }
             }
@@ -166,14 +166,14 @@ namespace TitliSorat
         /// Alpha switches between 1 and 0.2 every 0.3 s. Nothing ends this loop except
         /// StopCoroutine.
         /// </summary>
-        IEnumerator BlinkItem(CanvasGroup canvas)
+        IEnumerator BlinkItem(CanvasGroup canvasGroup)
         {
             while (true)
             {
 
-                canvas.alpha = 1f; // Fully visible
+                canvasGroup.alpha = 1f; // Fully visible
                 yield return new WaitForSeconds(0.3f);
-                canvas.alpha = 0.2f; // Fade out
+                canvasGroup.alpha = 0.2f; // Fade out
                 yield return new WaitForSeconds(0.3f);
 
             }
