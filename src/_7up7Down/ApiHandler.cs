@@ -144,8 +144,7 @@ namespace _7up7Down
             // Monitor internet and local timer continuity
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
 
-            string t = PlayerPrefs.GetString("SelectedGame", "None");
-            gameId = GameDataManager.GetGameId(t);
+            gameId = GameDataManager.GetGameId(PlayerPrefs.GetString("SelectedGame", "None"));
             PlayerData.Instance.SetPlayerBalance(false);
             GetHistory(gameId);
             GetPreviousBetData();
@@ -486,12 +485,12 @@ namespace _7up7Down
             {
                 Debug.LogError("❌ Failed to parse randomValues: " + ex.Message);
             }
-            var historyResponse = JsonUtility.FromJson<WinResultResponse>(json);
+            var winResultResponse = JsonUtility.FromJson<WinResultResponse>(json);
 
-            if (historyResponse != null && historyResponse.success && historyResponse.data != null && historyResponse.data.Length > 0)
+            if (winResultResponse != null && winResultResponse.success && winResultResponse.data != null && winResultResponse.data.Length > 0)
             {
-                string drawno = historyResponse.data[0].drawno;
-                int booster = historyResponse.data[0].booster;
+                string drawno = winResultResponse.data[0].drawno;
+                int booster = winResultResponse.data[0].booster;
                 Debug.Log("WIN-NUMBER = " + drawno);
                 Debug.Log("BOOSTER = " + booster.ToString());
             }
@@ -514,9 +513,9 @@ namespace _7up7Down
                 // that is not numeric leaves the previous value.
                 var lastResult = response.results[response.results.Count - 1];
 
-                if (int.TryParse(lastResult.drawno, out int number1))
+                if (int.TryParse(lastResult.drawno, out int drawNumber))
                 {
-                    winningNumber = number1;
+                    winningNumber = drawNumber;
                     print("Last Draw Number : " + winningNumber);
                 }
                 else
@@ -551,13 +550,13 @@ namespace _7up7Down
 
         private void ProcessWinAmountResponse(string json)
         {
-            var historyResponse = JsonUtility.FromJson<WinAmountResponse>(json);
+            var winAmountResponse = JsonUtility.FromJson<WinAmountResponse>(json);
 
-            if (historyResponse != null && historyResponse.success)
+            if (winAmountResponse != null && winAmountResponse.success)
             {
-                int number = historyResponse.winamount;
-                Debug.Log("WIN-AMOUNT = " + number.ToString());
-                winAmount = number;
+                int amount = winAmountResponse.winamount;
+                Debug.Log("WIN-AMOUNT = " + amount.ToString());
+                winAmount = amount;
 
                 // The previous-win check in the UI runs only on the first successful win-amount
                 // reply.
@@ -576,13 +575,12 @@ namespace _7up7Down
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId1 = gameId;
             string url = m_BaseUrl + m_Take;
 
             var body = new TakeRequestBody()
             {
                 id = userId,
-                gameId = gameId1
+                gameId = gameId
             };
 
             string jsonBody = JsonUtility.ToJson(body);
@@ -622,8 +620,7 @@ namespace _7up7Down
                 {
                     // A missing updatedBalance becomes 0, which overwrites playerBalance with
                     // zero.
-                    float updatedBalance = response["updatedBalance"]?.Value<float>() ?? 0f;
-                    playerBalance = updatedBalance;
+                    playerBalance = response["updatedBalance"]?.Value<float>() ?? 0f;
                     PlayerData.Instance.SetPlayerBalance(true);
                     winAmount = 0;
                     isTimerFrozen = false; // ✅ Resume timer properly
@@ -730,8 +727,7 @@ namespace _7up7Down
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameID = gameId;
-            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameID}";
+            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
             Debug.Log("📡 Requesting Bet Data from: " + url);
 
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));
