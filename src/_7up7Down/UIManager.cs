@@ -351,9 +351,9 @@ namespace _7up7Down
                 BetManager.Instance.ClearPlayerBetsAndNoReturnCoins();
                 // If the win text cannot be parsed, it is set to "0" and no animation plays, but
                 // SetTake is still called.
-                if (float.TryParse(m_TotalWinAmount.text, out float winAmount))
+                if (float.TryParse(m_TotalWinAmount.text, out float shownWinAmount))
                 {
-                    AnimateWinAmount(winAmount, true);
+                    AnimateWinAmount(shownWinAmount, true);
                 }
                 else
                 {
@@ -432,14 +432,12 @@ namespace _7up7Down
 
         public void GlowBetOk(bool value)
         {
-            Image img = BetOkGlow.GetComponent<Image>();
-            HandleGlow(BetOkGlow, img, value);
+            HandleGlow(BetOkGlow, BetOkGlow.GetComponent<Image>(), value);
         }
 
         public void GlowPrev(bool value)
         {
-            Image img = PrevGlow.GetComponent<Image>();
-            HandleGlow(PrevGlow, img, value);
+            HandleGlow(PrevGlow, PrevGlow.GetComponent<Image>(), value);
         }
 
         public void GlowTake(bool value)
@@ -503,8 +501,7 @@ namespace _7up7Down
                 obj.SetActive(true);
                 if (!activeGlows.ContainsKey(img))
                 {
-                    Coroutine coroutine = StartCoroutine(LoopGlow(img));
-                    activeGlows[img] = coroutine;
+                    activeGlows[img] = StartCoroutine(LoopGlow(img));
                 }
             }
             else
