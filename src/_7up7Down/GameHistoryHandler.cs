@@ -26,8 +26,8 @@ namespace _7up7Down
 
         public void ClearAllData()
         {
-            foreach (Transform _items in m_HistoryBaseParent)
-                Destroy(_items.gameObject);
+            foreach (Transform historyItem in m_HistoryBaseParent)
+                Destroy(historyItem.gameObject);
         }
 
         /// <summary>
@@ -36,14 +36,14 @@ namespace _7up7Down
         /// </summary>
         public void AddHistoryItem(string result)
         {
-            Image _s = Instantiate(m_HistoryPrefab, m_HistoryBaseParent);
+            Image historyItem = Instantiate(m_HistoryPrefab, m_HistoryBaseParent);
             Sprite cardSprite = Resources.Load<Sprite>("7up7Down/" + result);
             if (cardSprite == null)
             {
                 Debug.LogWarning("Card sprite not found at Resources/7up7Down/" + result);
                 return;
             }
-            _s.sprite = cardSprite;
+            historyItem.sprite = cardSprite;
         }
     }
 }
