@@ -350,8 +350,7 @@ namespace JokerBonus
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameids = gameId;
-            string url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameids;
+            string url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
 
@@ -484,11 +483,10 @@ namespace JokerBonus
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameids = gameId;
             string url = m_BaseUrl + m_Take;
 
             // Create the body using the TakeRequestBody class
-            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameids });
+            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameId });
 
             // Send the POST request
             StartCoroutine(PostRequest(url, jsonBody, ProcessSetTakeResponse));
@@ -526,8 +524,7 @@ namespace JokerBonus
                 var jsonObj = JObject.Parse(json);
                 if ((bool?)jsonObj["success"] == true)
                 {
-                    float updatedBalance = (float?)jsonObj["updatedBalance"] ?? 0;
-                    playerBalance = updatedBalance;
+                    playerBalance = (float?)jsonObj["updatedBalance"] ?? 0;
                     PlayerData.Instance.SetPlayerBalance(true);
                     winAmount = 0;
                     isTimerFrozen = false;
@@ -597,8 +594,7 @@ namespace JokerBonus
         public void CheckWheelRandom()
         {
             string userId = PlayerPrefs.GetString("AdminId");
-            string gameids = gameId;
-            string url = m_BaseUrl + "/checkwheel?adminId=" + userId + "&gameId=" + gameids;
+            string url = m_BaseUrl + "/checkwheel?adminId=" + userId + "&gameId=" + gameId;
 
             Debug.Log("📡 Calling CheckWheel: " + url);
 
@@ -633,9 +629,8 @@ namespace JokerBonus
         public void CheckPreviousRandomNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameids = gameId;
 
-            string url = m_BaseUrl + "/getlastwinnumber?userId=" + userId + "&gameId=" + gameids;
+            string url = m_BaseUrl + "/getlastwinnumber?userId=" + userId + "&gameId=" + gameId;
 
             Debug.Log("📡 Checking Previous Win Number: " + url);
 
@@ -766,8 +761,7 @@ namespace JokerBonus
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameids = gameId;
-            string url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + gameids;
+            string url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + gameId;
             Debug.Log("📡 Requesting Bet Data from: " + url);
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));
         }
