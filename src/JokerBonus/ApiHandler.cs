@@ -593,8 +593,8 @@ namespace JokerBonus
 
         public void CheckWheelRandom()
         {
-            string userId = PlayerPrefs.GetString("AdminId");
-            string url = m_BaseUrl + "/checkwheel?adminId=" + userId + "&gameId=" + gameId;
+            string adminId = PlayerPrefs.GetString("AdminId");
+            string url = m_BaseUrl + "/checkwheel?adminId=" + adminId + "&gameId=" + gameId;
 
             Debug.Log("📡 Calling CheckWheel: " + url);
 
@@ -774,18 +774,18 @@ namespace JokerBonus
         {
             try
             {
-                var jsonObj = JsonUtility.FromJson<PreviousBetDataResponse>(json);
+                var response = JsonUtility.FromJson<PreviousBetDataResponse>(json);
                 print("Previous Bet Data Response: " + json);
-                if (jsonObj != null && jsonObj.success)
+                if (response != null && response.success)
                 {
-                    if (jsonObj.data != null && jsonObj.data.Count > 0)
+                    if (response.data != null && response.data.Count > 0)
                     {
                         UIManager.Instance.isBetAccepted = true;
                         UIManager.Instance.SetButtonInteractable(false);
                         isPrevBetDataValue = true;
                         Debug.LogError("....Prev Bet Ok ..... Raw Previous Bet Data: " + json);
 
-                        var firstBet = jsonObj.data[0];
+                        var firstBet = response.data[0];
                         Debug.Log("✅ First resultDrawno: " + firstBet.resultDrawno + ", resultBooster: " +
                                   firstBet.resultBooster);
                         if (!string.IsNullOrEmpty(firstBet.resultDrawno))
@@ -806,7 +806,7 @@ namespace JokerBonus
                             Debug.LogWarning("⚠\uFE0F resultDrawno is null or empty. Skipping SetPreviousWinGlow.");
                         }
 
-                        foreach (var bet in jsonObj.data)
+                        foreach (var bet in response.data)
                         {
                             // Find the button whose name ends with the bet ID
                             Button btn = Array.Find(UIManager.Instance.m_BetableButtons,
