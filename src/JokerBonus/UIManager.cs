@@ -274,20 +274,17 @@ namespace JokerBonus
 
         public void GlowBetOk(bool value)
         {
-            Image image = BetOkGlow.GetComponent<Image>();
-            HandleGlow(BetOkGlow, image, value);
+            HandleGlow(BetOkGlow, BetOkGlow.GetComponent<Image>(), value);
         }
 
         public void GlowPrev(bool value)
         {
-            Image image = PrevGlow.GetComponent<Image>();
-            HandleGlow(PrevGlow, image, value);
+            HandleGlow(PrevGlow, PrevGlow.GetComponent<Image>(), value);
         }
 
         public void GlowTake(bool value)
         {
-            Image image = TakeGlow.GetComponent<Image>();
-            HandleGlow(TakeGlow, image, value);
+            HandleGlow(TakeGlow, TakeGlow.GetComponent<Image>(), value);
         }
 
         /// <summary>
@@ -302,8 +299,7 @@ namespace JokerBonus
                 obj.SetActive(true);
                 if (!activeGlows.ContainsKey(img))
                 {
-                    Coroutine co = StartCoroutine(LoopGlow(img));
-                    activeGlows[img] = co;
+                    activeGlows[img] = StartCoroutine(LoopGlow(img));
                 }
             }
             else
@@ -523,8 +519,7 @@ namespace JokerBonus
         /// </summary>
         public void StartSpriteChange(int index)
         {
-            Coroutine co = StartCoroutine(ChangeSprite(index));
-            activeSpriteCoroutines.Add(co);
+            activeSpriteCoroutines.Add(StartCoroutine(ChangeSprite(index)));
             isWinSpriteChanged = true;
         }
 
