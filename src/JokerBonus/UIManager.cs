@@ -292,11 +292,11 @@ namespace JokerBonus
         /// not stack coroutines. Turning a glow off resets its alpha to 0, so it starts hidden next
         /// time.
         /// </summary>
-        private void HandleGlow(GameObject obj, Image img, bool value)
+        private void HandleGlow(GameObject glow, Image img, bool value)
         {
             if (value)
             {
-                obj.SetActive(true);
+                glow.SetActive(true);
                 if (!activeGlows.ContainsKey(img))
                 {
                     activeGlows[img] = StartCoroutine(LoopGlow(img));
@@ -304,7 +304,7 @@ namespace JokerBonus
             }
             else
             {
-                obj.SetActive(false);
+                glow.SetActive(false);
                 if (activeGlows.ContainsKey(img))
                 {
                     StopCoroutine(activeGlows[img]);
@@ -464,9 +464,9 @@ namespace JokerBonus
             m_ClearButton.interactable = value;
             CancelSpecificBet.interactable = value;
 
-            foreach (var item in m_BetableButtons)
+            foreach (var button in m_BetableButtons)
             {
-                item.interactable = value;
+                button.interactable = value;
             }
 
         }
