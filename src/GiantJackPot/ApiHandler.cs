@@ -377,7 +377,6 @@ namespace GiantJackPot
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = $"{m_BaseUrl}/win?id={userId}&gameId={gameId}";
 
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
@@ -483,9 +482,8 @@ namespace GiantJackPot
 
                 if (dataArray != null && dataArray.Type == JTokenType.Array && dataArray.HasValues)
                 {
-                    var firstItem = dataArray[0];
                     // Falls back to -1 when the first item or its randomvalue is absent.
-                    resultRandomValue = firstItem?["randomvalue"]?.Value<int>() ?? -1;
+                    resultRandomValue = dataArray[0]?["randomvalue"]?.Value<int>() ?? -1;
                 }
 
                 Debug.Log($"randomValues = {resultRandomValue}");
@@ -585,7 +583,6 @@ namespace GiantJackPot
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = $"{m_BaseUrl}{m_Take}"; // Directly use m_BaseUrl
 
             var requestBody = new TakeRequestBody
@@ -634,8 +631,7 @@ namespace GiantJackPot
                 if (success)
                 {
                     // Get updated balance
-                    float updatedBalance = jsonObject["updatedBalance"]?.Value<float>() ?? 0f;
-                    playerBalance = updatedBalance;
+                    playerBalance = jsonObject["updatedBalance"]?.Value<float>() ?? 0f;
                     PlayerData.Instance.SetPlayerBalance(true);
                     winAmount = 0;
                     isTimerFrozen = false;
@@ -657,7 +653,6 @@ namespace GiantJackPot
         public void CheckWheelRandom()
         {
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameId = this.gameId;
 
             string url = $"{m_BaseUrl}/checkwheel?adminId={adminId}&gameId={gameId}";
             UnityEngine.Debug.Log("📡 Calling CheckWheel: " + url);
@@ -688,7 +683,6 @@ namespace GiantJackPot
         public void CheckPreviousRandomNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
 
             string url = $"{m_BaseUrl}/getlastwinnumber?userId={userId}&gameId={gameId}";
             UnityEngine.Debug.Log("📡 Checking Previous Win Number: " + url);
@@ -832,7 +826,6 @@ namespace GiantJackPot
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
 
             string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
             UnityEngine.Debug.Log("📡 Requesting Bet Data from: " + url);
