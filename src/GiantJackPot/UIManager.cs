@@ -280,20 +280,17 @@ namespace GiantJackPot
 
         public void GlowBetOk(bool value)
         {
-            Image img = BetOkGlow.GetComponent<Image>();
-            HandleGlow(BetOkGlow, img, value);
+            HandleGlow(BetOkGlow, BetOkGlow.GetComponent<Image>(), value);
         }
 
         public void GlowPrev(bool value)
         {
-            Image img = PrevGlow.GetComponent<Image>();
-            HandleGlow(PrevGlow, img, value);
+            HandleGlow(PrevGlow, PrevGlow.GetComponent<Image>(), value);
         }
 
         public void GlowTake(bool value)
         {
-            Image img = TakeGlow.GetComponent<Image>();
-            HandleGlow(TakeGlow, img, value);
+            HandleGlow(TakeGlow, TakeGlow.GetComponent<Image>(), value);
         }
 
         /// <summary>
@@ -308,8 +305,7 @@ namespace GiantJackPot
                 obj.SetActive(true);
                 if (!activeGlows.ContainsKey(img))
                 {
-                    Coroutine glowCoroutine = StartCoroutine(LoopGlow(img));
-                    activeGlows[img] = glowCoroutine;
+                    activeGlows[img] = StartCoroutine(LoopGlow(img));
                 }
             }
             else
@@ -563,8 +559,7 @@ namespace GiantJackPot
         /// </summary>
         public void StartSpriteChange(int index)
         {
-            Coroutine coroutine = StartCoroutine(ChangeSprite(index));
-            activeSpriteCoroutines.Add(coroutine);
+            activeSpriteCoroutines.Add(StartCoroutine(ChangeSprite(index)));
             isWinSpriteChanged = true;
         }
 
