@@ -24,14 +24,14 @@ namespace GiantJackPot
 
         public void ClearAllData()
         {
-            foreach (Transform _items in m_HistoryBaseParent)
-                Destroy(_items.gameObject);
+            foreach (Transform historyItem in m_HistoryBaseParent)
+                Destroy(historyItem.gameObject);
         }
 
         public void AddHistoryItem(int result)
         {
-            HistoryBase _s = Instantiate(UIManager.Instance.historyPrefab, m_HistoryBaseParent);
-            _s.m_HistoryResult.text = result.ToString();
+            HistoryBase historyItem = Instantiate(UIManager.Instance.historyPrefab, m_HistoryBaseParent);
+            historyItem.m_HistoryResult.text = result.ToString();
         }
     }
 }
