@@ -298,11 +298,11 @@ namespace GiantJackPot
         /// with true do not stack fades. Turning it off also resets alpha to 0, so the next glow
         /// starts hidden.
         /// </summary>
-        private void HandleGlow(GameObject obj, Image img, bool value)
+        private void HandleGlow(GameObject glow, Image img, bool value)
         {
             if (value)
             {
-                obj.SetActive(true);
+                glow.SetActive(true);
                 if (!activeGlows.ContainsKey(img))
                 {
                     activeGlows[img] = StartCoroutine(LoopGlow(img));
@@ -310,7 +310,7 @@ namespace GiantJackPot
             }
             else
             {
-                obj.SetActive(false);
+                glow.SetActive(false);
                 if (activeGlows.ContainsKey(img))
                 {
                     StopCoroutine(activeGlows[img]);
@@ -460,9 +460,9 @@ namespace GiantJackPot
             m_RebetButton.interactable = value;
             m_ClearButton.interactable = value;
             CancelSpecificBet.interactable = value;
-            foreach (var item in m_BetableButtons)
+            foreach (var betableButton in m_BetableButtons)
             {
-                item.interactable = value;
+                betableButton.interactable = value;
             }
         }
 
