@@ -32,7 +32,7 @@ namespace _7up7Down
         {
             if (!UIManager.Instance.isBetOptionEnabled && UIManager.Instance.isBetButtonClickedOnce)
             {
-                // Reset the timer if bets are disabled
+                // Reopen the bet options if they were hidden
                 UIManager.Instance.ShowBetOptions();
             }
 
