@@ -241,11 +241,11 @@ private void StopAllBetAmountGlowBlink()
         }
 
         // ✅ Common handler
-        private void HandleGlow(GameObject obj, Image img, bool value)
+        private void HandleGlow(GameObject glow, Image img, bool value)
         {
             if (value)
             {
-                obj.SetActive(true);
+                glow.SetActive(true);
 
                 // The image is the key, so repeated Glow(true) calls keep the single pulse that is
                 // already running instead of stacking loops on the same alpha.
@@ -256,7 +256,7 @@ private void StopAllBetAmountGlowBlink()
             }
             else
             {
-                obj.SetActive(false);
+                glow.SetActive(false);
 
                 // ✅ Stop coroutine properly
                 if (activeGlows.ContainsKey(img))
@@ -402,8 +402,8 @@ private void StopAllBetAmountGlowBlink()
         public void SetButtonInteractable(bool value)
         {
             m_BetButton.interactable = value;
-            foreach (Button bet in m_BetableButtons)
-                bet.interactable = value;
+            foreach (Button button in m_BetableButtons)
+                button.interactable = value;
         }
 
 

@@ -460,9 +460,9 @@ namespace GiantJackPot
             m_RebetButton.interactable = value;
             m_ClearButton.interactable = value;
             CancelSpecificBet.interactable = value;
-            foreach (var betableButton in m_BetableButtons)
+            foreach (var button in m_BetableButtons)
             {
-                betableButton.interactable = value;
+                button.interactable = value;
             }
         }
 

@@ -24,8 +24,8 @@ namespace JokerBonus
 
         public void ClearAllData()
         {
-            foreach (Transform child in m_HistoryBaseParent)
-                Destroy(child.gameObject);
+            foreach (Transform historyItem in m_HistoryBaseParent)
+                Destroy(historyItem.gameObject);
         }
 
         public void AddHistoryItem(int result)

@@ -24,8 +24,8 @@ namespace TitliSorat
 
         public void ClearAllData()
         {
-            foreach (Transform item in m_HistoryBaseParent)
-                Destroy(item.gameObject);
+            foreach (Transform historyItem in m_HistoryBaseParent)
+                Destroy(historyItem.gameObject);
         }
 
         public void AddHistoryItem(int result)

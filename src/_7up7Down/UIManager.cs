@@ -494,11 +494,11 @@ namespace _7up7Down
         /// hides the object, stops and forgets the coroutine, and zeroes alpha so the next fade-in
         /// starts from invisible.
         /// </summary>
-        private void HandleGlow(GameObject obj, Image img, bool value)
+        private void HandleGlow(GameObject glow, Image img, bool value)
         {
             if (value)
             {
-                obj.SetActive(true);
+                glow.SetActive(true);
                 if (!activeGlows.ContainsKey(img))
                 {
                     activeGlows[img] = StartCoroutine(LoopGlow(img));
@@ -506,7 +506,7 @@ namespace _7up7Down
             }
             else
             {
-                obj.SetActive(false);
+                glow.SetActive(false);
                 if (activeGlows.ContainsKey(img))
                 {
                     StopCoroutine(activeGlows[img]);
