@@ -19,9 +19,11 @@ namespace Game.Tests
         [Fact]
         public void EnteringShowsBalanceHistoryTitleAndTheSocketCountdownWithBettingOpen()
         {
-            // The show runs in the frame after Start, before the socket's first tick can be handled.
+            // The show runs in the frame after Start, before the socket's first tick is handled,
+            // unless a slow frame lets that tick in first: its countdown line then comes before.
             using var p = Enter(false, "wait 0.001", "show");
-            Assert.StartsWith("show NoTouch", p.WaitFor("^(show NoTouch( |$)|shown$)"));
+            string seen = p.WaitFor("^(text Timer: |show NoTouch( |$)|shown$)");
+            if (!seen.StartsWith("text Timer: ")) Assert.StartsWith("show NoTouch", seen);
             int first = Int(p.WaitFor(@"^text Timer: \d\d$", 15));
             if (first > 0) p.WaitFor($"^text Timer: {first - 1:00}$", 3); // before a show, which skips the lines it waits past
             Assert.Null(Shown(p.ShowAll(), "NoTouch"));

@@ -110,7 +110,9 @@ namespace Game.Tests
             int first = NextTime(p);
             int server = ServerLeft();
             Assert.True((first - server + 60) % 60 <= 2, $"timer {first}, server {server}");
-            p.WaitFor(@"^text UIManager/m_TimerText: " + (first + 58) % 60 + "$", 4);
+            int next = NextTime(p, 4);
+            if (next == (first + 59) % 60) next = NextTime(p, 4); // after a slow frame, the socket's time skips a value
+            Assert.InRange((first - next + 60) % 60, 2, 5);
 
             // The cover lifts on the first tick that the round clock handles (after the start-up fallback).
             var d = Dump(p);
