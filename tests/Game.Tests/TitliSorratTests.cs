@@ -109,7 +109,7 @@ namespace Game.Tests
             p.WaitFor(@"^text UIManager/Balance: " + Regex.Escape(Money(Balance())) + "$");
             int first = NextTime(p);
             int server = ServerLeft();
-            Assert.True((first - server + 60) % 60 <= 2, $"timer {first}, server {server}");
+            Assert.True((first - server + 61) % 60 <= 3, $"timer {first}, server {server}"); // the client's count may run a second ahead
             int next = NextTime(p, 4);
             if (next == (first + 59) % 60) next = NextTime(p, 4); // after a slow frame, the socket's time skips a value
             Assert.InRange((first - next + 60) % 60, 2, 5);
