@@ -189,6 +189,7 @@ namespace Game.Tests
             WaitTime(p, t => t <= 11);
             Assert.False(p.Saw("Your Bet Has Been Accepted"));
             p.WaitFor(@"^text UIManager/m_BottomMessageBox: Your Bet Has Been Accepted\.$", 3);
+            p.WaitFor("^log: CreateBet Response: "); // the message shows as the bet is sent
             var d = Dump(p);
             Assert.False(Interactable(d, "Board/Bet1"));
             Assert.False(Interactable(d, "UIManager/m_ClearButton"));
